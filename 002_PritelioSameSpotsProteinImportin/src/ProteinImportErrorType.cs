@@ -1,0 +1,8 @@
+namespace Pritelio.SameSpots.ProteinImporting.MascotXmlProteinImporting;
+
+public enum ProteinImportErrorType
+{
+    None,
+    MascotFile,
+    SpotNumber
+}

@@ -1,0 +1,7 @@
+namespace CALTADEX.Deprecated
+{
+    public interface IDirectoryInfoFactory
+    {
+        IDirectoryInfo Create(string path);
+    }
+}

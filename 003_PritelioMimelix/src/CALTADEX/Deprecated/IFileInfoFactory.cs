@@ -1,0 +1,7 @@
+namespace CALTADEX.Deprecated
+{
+    public interface IFileInfoFactory
+    {
+        IFileInfo Create(string path);
+    }
+}

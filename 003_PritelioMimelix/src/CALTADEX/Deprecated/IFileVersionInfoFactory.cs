@@ -1,0 +1,7 @@
+namespace CALTADEX.Deprecated
+{
+    public interface IFileVersionInfoFactory
+    {
+        IFileVersionInfo Create(IFileInfo file);
+    }
+}

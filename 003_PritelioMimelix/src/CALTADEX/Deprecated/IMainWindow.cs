@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace CALTADEX.Deprecated
+{
+    public interface IMainWindow
+    {
+        IWin32Window MainWindow { get; }
+    }
+}

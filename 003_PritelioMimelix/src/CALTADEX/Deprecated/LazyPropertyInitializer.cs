@@ -1,0 +1,4 @@
+namespace CALTADEX.Deprecated
+{
+    public delegate T LazyPropertyInitializer<T>();
+}

@@ -1,0 +1,8 @@
+namespace Pritelio.Mimelix.DataProviders
+{
+    public enum CustomCategoryImageStyle
+    {
+        Flapjack,
+        Pie
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pritelio.Mimelix.DataProviders
+{
+    public interface IHasAName
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pritelio.Mimelix.DataProviders
+{
+    public interface ILabelled
+    {
+        string IdentifierLabel { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace Pritelio.Mimelix.DataProviders
+{
+    public interface ISelectableExperimentCondition : IHasAName
+    {
+        Color Color { get; }
+    }
+}

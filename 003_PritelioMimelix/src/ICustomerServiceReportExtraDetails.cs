@@ -1,0 +1,8 @@
+namespace Pritelio.Mimelix
+{
+    public interface ICustomerServiceReportExtraDetails
+    {
+        string Key { get; }
+        string Value { get; }
+    }
+}

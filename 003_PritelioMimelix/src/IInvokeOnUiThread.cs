@@ -1,0 +1,9 @@
+using System;
+
+namespace Pritelio.Mimelix
+{
+    public interface IInvokeOnUiThread
+    {
+        void Invoke(Action action);
+    }
+}

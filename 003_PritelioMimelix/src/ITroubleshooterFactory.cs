@@ -1,0 +1,9 @@
+using JetBrains.Annotations;
+
+namespace Pritelio.Mimelix
+{
+    public interface ITroubleshooterFactory
+    {
+        ITroubleshooter Create(string area);
+    }
+}

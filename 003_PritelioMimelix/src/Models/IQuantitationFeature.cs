@@ -1,0 +1,7 @@
+namespace Pritelio.Mimelix.Models
+{
+    public interface IQuantitationFeature : IHaveNormalizedExpressionData
+    {
+        IVarianceStabilizeNormalizedVolumes VolumeStabilizer { get; }
+    }
+}

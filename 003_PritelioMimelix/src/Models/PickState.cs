@@ -1,0 +1,9 @@
+namespace Pritelio.Mimelix.Models
+{
+    public enum PickState
+    {
+        Pick,
+        NotPick,
+        Unknown
+    }
+}

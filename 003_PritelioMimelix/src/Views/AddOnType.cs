@@ -1,0 +1,9 @@
+namespace Pritelio.Mimelix.Views
+{
+    public enum AddOnType
+    {
+        DataImport,
+        IonSearch,
+        InclusionList
+    }
+}

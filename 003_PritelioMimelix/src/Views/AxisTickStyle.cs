@@ -1,0 +1,8 @@
+namespace Pritelio.Mimelix.Views
+{
+    public enum AxisTickStyle
+    {
+        Minor,
+        Major
+    }
+}

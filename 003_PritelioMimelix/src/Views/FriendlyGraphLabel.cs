@@ -1,0 +1,11 @@
+namespace Pritelio.Mimelix.Views
+{
+	public class FriendlyGraphLabel
+	{
+		public string VarianceStabilizedNormalizedVolumeGraphLabel
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Pritelio.Mimelix.Views
+{
+    public interface IContextMenu
+    {
+        void Show(Point location);
+    }
+}

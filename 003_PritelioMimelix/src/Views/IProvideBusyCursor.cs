@@ -1,0 +1,9 @@
+using System;
+
+namespace Pritelio.Mimelix.Views
+{
+    public interface IProvideBusyCursor
+    {
+        IDisposable ForMainWindow();
+    }
+}

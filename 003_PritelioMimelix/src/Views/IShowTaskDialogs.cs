@@ -1,0 +1,7 @@
+namespace Pritelio.Mimelix.Views
+{
+    public interface IShowTaskDialogs
+    {
+        bool? ShowDialog(TaskDialogViewModel viewModel);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pritelio.Mimelix.Views
+{
+    public enum MultiComparison
+    {
+        ALL,ANY
+    }
+}

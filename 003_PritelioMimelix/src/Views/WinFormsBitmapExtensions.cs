@@ -1,0 +1,46 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Interop;
+using System.Windows.Media.Imaging;
+
+namespace Pritelio.Mimelix.Views
+{
+    public static class WinFormsBitmapExtensions
+    {
+        public static BitmapSource ToImageSource(this Bitmap bitmap)
+        {
+            if (bitmap == null)
+            {
+                return null;
+            }
+
+            var hBitmap = bitmap.GetHbitmap();
+
+            var source = Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
+                    IntPtr.Zero,
+                    System.Windows.Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
+
+            TL.NativeMethods.DeleteObject(hBitmap);
+
+            return source;
+        }
+
+        public static BitmapSource ToOpaqueImageSource(this Bitmap bitmap)
+        {
+            using (var forceTransparentColorsOpaqueBitmap = new Bitmap(bitmap))
+            {
+                for (int i = 0; i < forceTransparentColorsOpaqueBitmap.Palette.Entries.Length; i++)
+                {
+                    var oldColor = bitmap.Palette.Entries[i];
+                    var newColor = Color.FromArgb(255, oldColor);
+                    forceTransparentColorsOpaqueBitmap.Palette.Entries[i] = newColor;
+                }
+
+                return forceTransparentColorsOpaqueBitmap.ToImageSource();
+            }
+        }
+    }
+}

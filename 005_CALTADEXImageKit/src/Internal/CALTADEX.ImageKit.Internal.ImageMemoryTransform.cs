@@ -1,0 +1,6 @@
+namespace CALTADEX.ImageKit.Internal {
+    public interface ImageMemoryTransform {
+
+        ImageMemory CreateTransformed(ImageMemory image);
+    }
+}

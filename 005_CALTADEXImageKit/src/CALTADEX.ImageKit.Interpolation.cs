@@ -14,6 +14,13 @@ namespace CALTADEX.ImageKit {
         /// <summary>
         /// 8x8 bicubic, not necessary for small resize
         /// </summary>
-        Cubic = 2
+        Cubic = 2,
+
+        Bilinear = Linear,
+
+        /// <summary>
+        /// mean of the source pixels each destination pixel covers, for shrinking
+        /// </summary>
+        Average = 3
     }
 }

@@ -1414,6 +1414,9 @@ namespace CALTADEX.ImageKit {
                 case Interpolation.Linear:
                     ResizeFitLinear(sourceImage, destinationImage);
                     break;
+                case Interpolation.Average:
+                    ResizeFitAverage(sourceImage, destinationImage);
+                    break;
                 default:
                     throw new ArgumentException("InterpolationNotSupported", "interpolate");
             }
@@ -1436,6 +1439,32 @@ namespace CALTADEX.ImageKit {
                         int sourceX = (int)(destinationX * scaleX);
                         T value = sourceImage.GetPixelValueUncheckedS(sourceX, sourceY);
                         destinationImage.SetPixelValueUnchecked(value, destinationX, destinationY);
+                    }
+                }
+            );
+        }
+
+        private static void ResizeFitAverage<T>(ImageMemoryX<T> sourceImage, ImageMemoryX<T> destinationImage) {
+            double scaleX = (double)sourceImage.Width / destinationImage.Width;
+            double scaleY = (double)sourceImage.Height / destinationImage.Height;
+
+            Parallel.For(
+                0,
+                destinationImage.Height,
+                destinationY => {
+                    int top = (int)(destinationY * scaleY);
+                    int bottom = Math.Max(top + 1, (int)((destinationY + 1) * scaleY));
+
+                    for (int destinationX = 0; destinationX < destinationImage.Width; destinationX++) {
+                        int left = (int)(destinationX * scaleX);
+                        int right = Math.Max(left + 1, (int)((destinationX + 1) * scaleX));
+                        double sum = 0;
+                        for (int y = top; y < bottom; y++) {
+                            for (int x = left; x < right; x++) {
+                                sum += sourceImage.GetPixelValueDouble(x, y);
+                            }
+                        }
+                        destinationImage.SetPixelValueDouble(sum / ((right - left) * (bottom - top)), destinationX, destinationY);
                     }
                 }
             );

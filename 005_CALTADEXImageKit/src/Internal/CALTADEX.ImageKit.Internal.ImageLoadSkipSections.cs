@@ -8,6 +8,7 @@ namespace CALTADEX.ImageKit.Internal {
         None = 0,
         Hash = 1 << 0,
         Calibration = 1 << 1,
-        NLDCalibration = 1 << 2
+        NLDCalibration = 1 << 2,
+        PELVONOCalibration = NLDCalibration
     }
 }

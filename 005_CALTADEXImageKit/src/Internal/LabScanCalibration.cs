@@ -208,7 +208,7 @@ namespace CALTADEX.ImageKit.Internal
 								break;
 							case "Point":
 								var point = new CIntensityCalibrationSamplePoint { m_rawValue = double.Parse(reader.GetAttribute("raw"), CultureInfo.InvariantCulture), m_calibValue = double.Parse(reader.GetAttribute("calib"), CultureInfo.InvariantCulture) };
-								point.m_tifSampleArea.Y = -1;
+								point.m_tifSampleArea.Top = -1;
 								points.Add(point);
 								break;
 						}

@@ -285,6 +285,40 @@ namespace CALTADEX.ImageKit.Internal
       return new Size ((int) (size.Width * this.scalableCropRectangle.Width),
         (int) (size.Height * this.scalableCropRectangle.Height));
     }
+
+    Rectangle CropRectangle (Size originalImageSize)
+    {
+      return PlainRect ?? Crop (new Rectangle (Point.Empty, originalImageSize));
+    }
+
+    public override Rectangle Transform (Rectangle rectangle, Size imageSize)
+    {
+      var crop = CropRectangle (imageSize);
+      rectangle.Offset (-crop.X, -crop.Y);
+      return rectangle;
+    }
+
+    public override PointF Transform (PointF originalImagePoint, Size originalImageSize)
+    {
+      var crop = CropRectangle (originalImageSize);
+      return new PointF (originalImagePoint.X - crop.X, originalImagePoint.Y - crop.Y);
+    }
+
+    public override PointF ReverseTransform (PointF transformedPoint, Size transformedImageSize)
+    {
+      var crop = CropRectangle (ReverseTransform (transformedImageSize));
+      return new PointF (transformedPoint.X + crop.X, transformedPoint.Y + crop.Y);
+    }
+
+    public override Size ReverseTransform (Size size)
+    {
+      if (PlainRect != null)
+      {
+        return new Size (PlainRect.Value.Right, PlainRect.Value.Bottom);
+      }
+      return new Size ((int) Math.Round (size.Width / this.scalableCropRectangle.Width),
+        (int) Math.Round (size.Height / this.scalableCropRectangle.Height));
+    }
   }
 
   public class ScaleImageTransform : ImageMemoryTransform

@@ -87,6 +87,9 @@ namespace CALTADEX.ImageKit.Internal.Tiff
         // Interpretation of additional channels
         ExtraSamples = 338,
 
+        // How to interpret each sample: 1 is unsigned integer
+        SampleFormat = 339,
+
         //*******   MD Specific Tags ***********
 
         MolecularDynamicsFileTag = 33445,
@@ -111,5 +114,14 @@ namespace CALTADEX.ImageKit.Internal.Tiff
         NLD_SOURCEIMAGE_TAG = 50482,
         NLD_NEW_INTEN_CAL_PARAMS = 50480,
         NLD_NEW_INTEN_CAL_CURVE_POINTS = 50481,
+
+        // Names the reader uses for the tags above
+        TileHeight = TileLength,
+        NL_WarpedImageHash = NLD_SOURCEIMAGE_TAG,
+        NL_LabData = NLD_NEW_INTEN_CAL_PARAMS,
+        NL_LabScanCalibration = NLD_NEW_INTEN_CAL_CURVE_POINTS,
+
+        // Its presence marks an image edited by another program
+        NL_Unknown8 = 50488,
     }   //  enum TagId
 }   //  namespace

@@ -4,7 +4,7 @@ namespace Pritelio.Mimelix.Views
   {
     public ColoredLegendControl() { InitializeComponent(); }
     private void LegendItemMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
-      var data = (Pritelio.Mimelix.IColouredItemsLegend)DataContext;
+      var data = (IColouredItemsLegend)DataContext;
       if(data != null) data.RecordFutileClick(e.ChangedButton);
     }
   }

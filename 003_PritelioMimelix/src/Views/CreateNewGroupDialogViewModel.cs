@@ -11,7 +11,6 @@
 using Pritelio.Atlanta;
 using Pritelio.Atlanta.Extensions;
 using Pritelio.Mimelix.DataProviders;
-using Pritelio.Mimelix.Views.Controls;
 using Pritelio.Mimelix.Properties;
 using ReactiveUI;
 using ReactiveUI.Xaml;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Media;
 
 namespace Pritelio.Mimelix.Views
 {
@@ -14,6 +16,15 @@ namespace Pritelio.Mimelix.Views
 				action();
 			};
 			@this.Loaded += oneTimeEventHandler;
+		}
+
+		public static IEnumerable<T> FindVisualParentsOfType<T>( this DependencyObject @this ) where T : DependencyObject
+		{
+			for( var parent = VisualTreeHelper.GetParent( @this ); parent != null; parent = VisualTreeHelper.GetParent( parent ) )
+			{
+				var match = parent as T;
+				if( match != null ) yield return match;
+			}
 		}
 	}
 }

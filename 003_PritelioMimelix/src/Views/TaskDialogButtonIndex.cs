@@ -9,5 +9,7 @@ namespace Pritelio.Mimelix.Views
         Two = 2,
 
         Three = 3,
+
+        Close = 4,
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
+using CALTADEX.Deprecated;
 
 namespace Pritelio.SameSpots.ProteinImporting.MascotXmlProteinImporting;
 

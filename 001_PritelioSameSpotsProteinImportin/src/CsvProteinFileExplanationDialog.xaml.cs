@@ -1,0 +1,10 @@
+namespace Pritelio.SameSpots.ProteinImporting.CsvProteinImporting
+{
+    public partial class CsvProteinFileExplanationDialog
+    {
+        public CsvProteinFileExplanationDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

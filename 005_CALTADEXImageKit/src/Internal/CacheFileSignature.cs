@@ -25,8 +25,7 @@ namespace CALTADEX.ImageKit.Internal
                 throw new ImageLoadException("MissingSignature");
             }
 
-            // Comparison starts at index 3, so only the last five signature bytes must match.
-            for (int i = 3; i < bytesRead; i++)
+            for (int i = 0; i < bytesRead; i++)
             {
                 if (buffer[i] != signatureBytes[i])
                 {

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using ExceptionReporting;
 using Pritelio.Atlanta;
+using CsvParse = Pritelio.Atlanta.CsvParse;
 using Pritelio.Mimelix.DataProviders;
 using CALTADEX.Deprecated;
 using Properties = Pritelio.Mimelix.Properties;
@@ -79,28 +79,28 @@ namespace Pritelio.Mimelix.Models
             }
             catch (IOException exception)
             {
-                errorDialog.Show(ExceptionReport.ExceptionFeedbackArea.ImportExperimentDesign,
+                errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Unable_to_import_the_sample_list_,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Import_failed, false);
             }
             catch (UnauthorizedAccessException exception)
             {
-                errorDialog.Show(ExceptionReport.ExceptionFeedbackArea.ImportExperimentDesign,
+                errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Unable_to_import_the_sample_list_,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Import_failed, false);
             }
             catch (NotSupportedException exception)
             {
-                errorDialog.Show(ExceptionReport.ExceptionFeedbackArea.ImportExperimentDesign,
+                errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Unable_to_import_the_sample_list_,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Import_failed, false);
             }
             catch (CsvParse.MissingFieldCsvException exception)
             {
-                errorDialog.Show(ExceptionReport.ExceptionFeedbackArea.ImportExperimentDesign,
+                errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Unable_to_import_the_sample_list_,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Import_failed, false);
@@ -120,7 +120,7 @@ namespace Pritelio.Mimelix.Models
             }
             catch (java.lang.Exception exception)
             {
-                errorDialog.Show(ExceptionReport.ExceptionFeedbackArea.ImportExperimentDesign,
+                errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportMassLynxSampleList_Unable_to_import_the_sample_list,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportMassLynxSampleList_Import_failed, false);

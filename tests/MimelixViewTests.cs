@@ -33,10 +33,10 @@ namespace Tests
 
         public IFileInfo SelectedFile { get; set; }
         public bool? ShowDialog() => SelectedFile != null;
-        public void SetupFilter(string filter) { }
-        public void SetupTitle(string title) { }
-        public void Show(string text, bool warningOnly) => errors.Add(text);
-        public void Show(ExceptionFeedbackArea area, Exception ex, string text, string heading, bool warningOnly) => errors.Add(text);
+        void IOpenFileDialogService.SetupFilter(string filter) { }
+        void IOpenFileDialogService.SetupTitle(string title) { }
+        void IShowErrorDialog.Show(string text, bool warningOnly) => errors.Add(text);
+        void IShowErrorDialog.Show(ExceptionFeedbackArea area, Exception ex, string text, string heading, bool warningOnly) => errors.Add(text);
         public ISampleWithMetaData FromMetadataByName(string name) => name == "gel1" ? gel1 : name == "gel2" ? gel2 : null;
         public ISampleWithMetaData AlignedImageFromMetadataByName(string name) => FromMetadataByName(name);
         public IScheduler TaskPoolScheduler => scheduler;

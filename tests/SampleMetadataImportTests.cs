@@ -19,8 +19,8 @@ namespace Tests
 
         public ISampleWithMetaData FromMetadataByName(string name) => name != null && samples.TryGetValue(name, out var sample) ? sample : null;
         public ISampleWithMetaData AlignedImageFromMetadataByName(string name) => FromMetadataByName(name);
-        public void Show(string text, bool warningOnly) => errors.Add(text);
-        public void Show(ExceptionFeedbackArea area, Exception ex, string text, string heading, bool warningOnly) => errors.Add(heading + ": " + text);
+        void IShowErrorDialog.Show(string text, bool warningOnly) => errors.Add(text);
+        void IShowErrorDialog.Show(ExceptionFeedbackArea area, Exception ex, string text, string heading, bool warningOnly) => errors.Add(heading + ": " + text);
 
         IImportedSampleMetadata Import(string extension, string text)
         {

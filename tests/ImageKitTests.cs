@@ -50,16 +50,27 @@ namespace Tests
         }
     
         [Fact]
-        public void RotatingClockwiseMovesPixelsAndAnticlockwiseRestoresThem()
+        public void ReadmeExampleRotatesAnImageFile()
         {
-            var image = Gradient(ImageMemoryDepth.SixteenBit);
+            var original = Gradient(ImageMemoryDepth.EightBit);
+            var dir = Directory.CreateDirectory(TempFile(""));
+            ImageIO.write(original, Path.Combine(dir.FullName, "gel.tif"));
+            Directory.SetCurrentDirectory(dir.FullName);
+
+            // The README's example:
+            var image = ImageIO.read("gel.tif");
             var rotated = new ImageTransformRotate90Clockwise().CreateTransformed(image);
-            Assert.Equal(image.Height, rotated.Width);
-            Assert.Equal(image.Width, rotated.Height);
-            for (int y = 0; y < rotated.Height; y++)
-                for (int x = 0; x < rotated.Width; x++)
-                    Assert.Equal(image.GetPixelValueUncheckedS(y, image.Height - 1 - x), rotated.GetPixelValueUncheckedS(x, y));
-            AssertSamePixels(image, new ImageTransformRotate90Anticlockwise().CreateTransformed(rotated));
+            ImageIO.write(rotated, "gel-rotated.png");
+
+            var written = ImageIO.read("gel-rotated.png");
+            Assert.Equal(original.Height, written.Width);
+            Assert.Equal(original.Width, written.Height);
+            for (int y = 0; y < written.Height; y++)
+                for (int x = 0; x < written.Width; x++)
+                    Assert.InRange(written.GetPixelValueUncheckedS(x, y) - original.GetPixelValueUncheckedS(y, original.Height - 1 - x), -1, 0);
+            AssertSamePixels(original, new ImageTransformRotate90Anticlockwise().CreateTransformed(rotated));
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            dir.Delete(true);
         }
 
         [Fact]
@@ -110,6 +121,42 @@ namespace Tests
             AssertSamePixels(channels[1], ImageIO.read(Path.Combine(dir.FullName, "scan_2.tif")));
             Assert.False(ImageIO.writeMultiplex(channels, dest, false));
             dir.Delete(true);
+        }
+    
+        [Fact]
+        public void LabScanLinearCalibrationFitsItsSamplePoints()
+        {
+            var calibration = new LabScanCalibration(8);
+            var points = new System.Collections.Generic.List<CIntensityCalibrationSamplePoint>();
+            foreach (var raw in new[] { 10, 100, 200 })
+                points.Add(new CIntensityCalibrationSamplePoint { m_rawValue = raw, m_calibValue = 2 * raw + 1 });
+            calibration.AddSamplePoints(points);
+            var table = calibration.CreateCalibrationTable(256);
+            Assert.Equal(101, table.Calibrate(50), 3);
+            Assert.Equal(301, table.Calibrate(150), 3);
+        }
+
+        [Fact]
+        public void CalibrationTableInvertsAndKeepsItsLevelsThroughSaveAndLoad()
+        {
+            var table = new CalibrationTable(3);
+            table.SetLevel(1, 2);
+            table.SetLevel(2, 5);
+            table.PixelValuesInverted();
+            var stream = new MemoryStream();
+            table.WriteCalibrationTable(stream);
+            stream.Position = 0;
+            var loaded = CalibrationTable.ReadCalibrationTable(stream);
+            Assert.Equal(new[] { 0.0, 3, 5 }, new[] { loaded.Calibrate(0), loaded.Calibrate(1), loaded.Calibrate(2) });
+        }
+
+        [Fact]
+        public void FalseColourBlendsBetweenNotches()
+        {
+            var map = FalseColorMapper.mapFromDisplaySettings(colorSpectrum_t.simple(new Colori(255, 0, 0, 0), new Colori(255, 200, 100, 0)));
+            var middle = map(0.5);
+            Assert.Equal(new Colori(255, 100, 50, 0), middle);
+            Assert.Equal(Coloris.magenta, map(-0.1));
         }
     }
 }

@@ -158,5 +158,68 @@ namespace Tests
             Assert.Equal(new Colori(255, 100, 50, 0), middle);
             Assert.Equal(Coloris.magenta, map(-0.1));
         }
+    
+        [Fact]
+        public void CacheFilesReadAsPngWithTheirOwnSignature()
+        {
+            var image = Gradient(ImageMemoryDepth.EightBit);
+            var stream = new MemoryStream();
+            PngWriter.Write(image, stream);
+            var bytes = stream.ToArray();
+            var signature = new MemoryStream();
+            CacheFileSignature.Write(signature);
+            signature.ToArray().CopyTo(bytes, 0);
+            AssertSamePixels(image, ImageIO.read(new MemoryStream(bytes), ".2DF"));
+        }
+
+        [Fact]
+        public void GdiFormatsReadAsGrey()
+        {
+            var path = TempFile(".bmp");
+            using (var bitmap = new System.Drawing.Bitmap(3, 2))
+            {
+                bitmap.SetPixel(1, 1, System.Drawing.Color.FromArgb(200, 200, 200));
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
+            var image = ImageIO.read(path);
+            File.Delete(path);
+            Assert.Equal(new System.Drawing.Size(3, 2), image.Size);
+            Assert.InRange(image.GetPixelValueUncheckedS(1, 1), 199, 200);
+            Assert.Equal(0, image.GetPixelValueUncheckedS(0, 0));
+        }
+
+        [Fact]
+        public void MedianFilterRemovesASpike()
+        {
+            var image = new ImageMemory(9, 9, ImageMemoryDepth.EightBit);
+            Nipl.Set(image, (byte)10);
+            image.SetPixelValueXY(250, 4, 4);
+            var filtered = new ImageMemory(9, 9, ImageMemoryDepth.EightBit);
+            Nipl.MedianFilter(image, filtered, 5, 5, 2, 2);
+            Assert.Equal(10, filtered.GetPixelValueUncheckedS(4, 4));
+        }
+
+        [Fact]
+        public void BilinearResizeKeepsAnEvenImageEven()
+        {
+            var image = new ImageMemory(10, 10, ImageMemoryDepth.SixteenBit);
+            Nipl.Set(image, (ushort)1000);
+            var larger = new ImageMemory(25, 17, ImageMemoryDepth.SixteenBit);
+            Nipl.ResizeFit(image, larger, Interpolation.Bilinear);
+            for (int y = 0; y < larger.Height; y++)
+                for (int x = 0; x < larger.Width; x++)
+                    Assert.Equal(1000, larger.GetPixelValueUncheckedS(x, y));
+        }
+
+        [Fact]
+        public void FloodFillStopsAtABoundary()
+        {
+            var image = new ImageMemory8(6, 5);
+            for (int y = 0; y < 5; y++) image.SetPixelValueXY(9, 3, y);
+            ImageMemoryDrawing.Fill(image, 0, 0, 7);
+            Assert.Equal(7, image.GetPixelValueUncheckedS(2, 4));
+            Assert.Equal(9, image.GetPixelValueUncheckedS(3, 2));
+            Assert.Equal(0, image.GetPixelValueUncheckedS(4, 0));
+        }
     }
 }

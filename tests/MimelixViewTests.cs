@@ -106,5 +106,37 @@ namespace Tests
             foreach (var tick in ticks.Where(t => t.Style == AxisTickStyle.Major))
                 Assert.True(Math.Abs(tick.Value / major - Math.Round(tick.Value / major)) < 1e-6, tick.Value + " is not on a major step of " + major);
         }
+    
+        class Page : ReactiveUI.ReactiveObject, IWizardPageViewModel
+        {
+            bool canMove;
+            public IWizardPageViewModel NextPage { get; set; }
+            public bool IsLastPage => NextPage == null;
+            public bool CanMoveToNextPage
+            {
+                get => canMove;
+                set => ReactiveUI.ReactiveObjectExtensions.RaiseAndSetIfChanged(this, me => me.CanMoveToNextPage, ref canMove, value);
+            }
+        }
+
+        [Fact]
+        public void WizardMovesThroughItsPagesAndFinishesOnTheLast()
+        {
+            var last = new Page();
+            var first = new Page { NextPage = last, CanMoveToNextPage = true };
+            var wizard = new WizardControlViewModel { CurrentPage = first };
+
+            Assert.False(wizard.MoveBack.CanExecute(null));
+            wizard.MoveToNext.Execute(null);
+            Assert.Same(last, wizard.CurrentPage);
+            Assert.True(wizard.IsAtLastPage);
+            Assert.True(wizard.MoveBack.CanExecute(null));
+            Assert.False(wizard.Finish.CanExecute(null));
+            last.CanMoveToNextPage = true;
+            Assert.True(wizard.Finish.CanExecute(null));
+            wizard.MoveBack.Execute(null);
+            Assert.Same(first, wizard.CurrentPage);
+            Assert.False(wizard.MoveBack.CanExecute(null));
+        }
     }
 }

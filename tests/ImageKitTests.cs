@@ -221,5 +221,29 @@ namespace Tests
             Assert.Equal(9, image.GetPixelValueUncheckedS(3, 2));
             Assert.Equal(0, image.GetPixelValueUncheckedS(4, 0));
         }
+    
+        [Fact]
+        public void FujiFilesReadAndWriteBackEqual()
+        {
+            var image = Gradient(ImageMemoryDepth.SixteenBit);
+            var header = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("BAS_IMAGE_FILE\nscan\nIP\n100\n100\n16\n7\n5\n4000\n4\nd1\n12345\n0\nreader\nnotes\n"));
+            var pixels = new MemoryStream();
+            for (int y = 0; y < image.Height; y++)
+                for (int x = 0; x < image.Width; x++)
+                {
+                    var value = image.GetPixelValueUncheckedS(x, y);
+                    pixels.WriteByte((byte)(value >> 8));
+                    pixels.WriteByte((byte)value);
+                }
+            pixels.Position = 0;
+            var read = FujiReader.Read(header, pixels, ImageLoadSkipSections.None);
+            AssertSamePixels(image, read);
+
+            var writtenHeader = new MemoryStream();
+            var writtenPixels = new MemoryStream();
+            FujiWriter.Write(read, writtenHeader, writtenPixels);
+            Assert.Equal(pixels.ToArray(), writtenPixels.ToArray());
+            AssertSamePixels(image, FujiReader.Read(new MemoryStream(writtenHeader.ToArray()), new MemoryStream(writtenPixels.ToArray()), ImageLoadSkipSections.None));
+        }
     }
 }

@@ -245,5 +245,17 @@ namespace Tests
             Assert.Equal(pixels.ToArray(), writtenPixels.ToArray());
             AssertSamePixels(image, FujiReader.Read(new MemoryStream(writtenHeader.ToArray()), new MemoryStream(writtenPixels.ToArray()), ImageLoadSkipSections.None));
         }
+    
+        [Fact]
+        public void TransformListAppliesItsTransformsInOrder()
+        {
+            var list = new TransformList();
+            list.AddRange(ImageTransformFactory.FromXml(System.Xml.XmlReader.Create(new StringReader("<Transform name='Rotate90Clockwise'/>"))));
+            list.Add(new ImageTransformRotate90Clockwise());
+            var image = Gradient(ImageMemoryDepth.SixteenBit);
+            Assert.Equal(image.Size, list.Apply(image.Size));
+            var halfTurn = new ImageTransformFlipVertical().CreateTransformed(new ImageTransformFlipHorizontal().CreateTransformed(image));
+            AssertSamePixels(halfTurn, list.Apply(image));
+        }
     }
 }

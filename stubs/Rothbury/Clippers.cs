@@ -1,4 +1,4 @@
-// The clip gallery's copiers of controls and tables, as the launcher's clippers name them.
+// Stand-in for the host program's clip gallery copiers of controls and tables, which no part holds.
 namespace CALTADEX.Deprecated.ClipGallery
 {
     public class WinFormsControlClipper { }

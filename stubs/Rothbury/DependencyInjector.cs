@@ -1,3 +1,4 @@
+// Stand-in for the host program's container, which no part holds.
 using Microsoft.Practices.Unity;
 
 namespace Pritelio.Rothbury.Common

@@ -1,3 +1,4 @@
+// The host program's feature switches, as the launcher implements them; no part holds the interface.
 namespace Pritelio.Rothbury.Common
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for the host program's branding, which no part holds.
 using Pritelio.Atlanta.Program;
 
 namespace Pritelio.Rothbury.Hornet

@@ -7,14 +7,14 @@ namespace CALTADEX.Deprecated
     /// <summary>
     /// The file system interfaces over files and folders on disk.
     /// </summary>
-    public abstract class DiskFileSystemInfo : IFileSystemInfo
+    public abstract class DiskFileSystemInfo<TInfo> : IFileSystemInfo where TInfo : FileSystemInfo
     {
-        protected DiskFileSystemInfo(FileSystemInfo info)
+        protected DiskFileSystemInfo(TInfo info)
         {
             Info = info;
         }
 
-        protected FileSystemInfo Info { get; }
+        protected TInfo Info { get; }
         public string Name => Info.Name;
         public string NameWithoutExtension => Path.GetFileNameWithoutExtension(Info.Name);
         public string FullName => Info.FullName;
@@ -22,67 +22,57 @@ namespace CALTADEX.Deprecated
         public FileAttributes Attributes => Info.Attributes;
         public abstract void MoveTo(string destinationName);
         public void Refresh() => Info.Refresh();
+    }
 
-        internal static IFileSystemInfo Wrap(FileSystemInfo info)
+    public class DiskFileInfo : DiskFileSystemInfo<FileInfo>, IFileInfo
+    {
+        public DiskFileInfo(string path) : this(new FileInfo(path)) { }
+
+        public DiskFileInfo(FileInfo file) : base(file) { }
+
+        public IDirectoryInfo Directory => new DiskDirectoryInfo(Info.Directory);
+        public string Extension => Info.Extension;
+        public long Length => Info.Length;
+        public string DirectoryName => Info.DirectoryName;
+        public DateTime LastWriteTimeUtc { get => Info.LastWriteTimeUtc; set => Info.LastWriteTimeUtc = value; }
+        public bool IsReadOnly { get => Info.IsReadOnly; set => Info.IsReadOnly = value; }
+        public DateTime LastWriteTime => Info.LastWriteTime;
+        public TextReader OpenText() => Info.OpenText();
+        public IFileInfo CopyTo(string destinationName, bool overwrite = false) => new DiskFileInfo(Info.CopyTo(destinationName, overwrite));
+        public void Delete() => Info.Delete();
+        public Stream Open(FileMode mode, FileAccess access, FileShare share) => Info.Open(mode, access, share);
+        public Stream OpenRead() => Info.OpenRead();
+        public Stream OpenWrite() => Info.OpenWrite();
+        public Stream Create() => Info.Create();
+        public void Replace(string destinationFileName, string destinationBackupFileName) => Info.Replace(destinationFileName, destinationBackupFileName);
+        public override void MoveTo(string destinationName) => Info.MoveTo(destinationName);
+    }
+
+    public class DiskDirectoryInfo : DiskFileSystemInfo<DirectoryInfo>, IDirectoryInfo
+    {
+        public DiskDirectoryInfo(string path) : this(new DirectoryInfo(path)) { }
+
+        public DiskDirectoryInfo(DirectoryInfo directory) : base(directory) { }
+
+        public IDirectoryInfo Root => new DiskDirectoryInfo(Info.Root);
+        public IDirectoryInfo Parent => Info.Parent == null ? null : new DiskDirectoryInfo(Info.Parent);
+        public IFileInfo CreateChildFileInfo(string fileName) => new DiskFileInfo(Path.Combine(Info.FullName, fileName));
+        public IDirectoryInfo CreateChildDirectoryInfo(string directoryName) => new DiskDirectoryInfo(Path.Combine(Info.FullName, directoryName));
+        public IFileInfo[] GetFiles() => GetFiles("*");
+        public IFileInfo[] GetFiles(string pattern) => Info.GetFiles(pattern).Select(f => (IFileInfo)new DiskFileInfo(f)).ToArray();
+        public IDirectoryInfo[] GetDirectories() => Info.GetDirectories().Select(d => (IDirectoryInfo)new DiskDirectoryInfo(d)).ToArray();
+        public IFileSystemInfo[] GetFileSystemInfos() => GetFileSystemInfos("*");
+        public IFileSystemInfo[] GetFileSystemInfos(string pattern) => Info.GetFileSystemInfos(pattern).Select(Wrap).ToArray();
+        public bool Contains(string filename) => File.Exists(Path.Combine(Info.FullName, filename));
+        public void Create() => Info.Create();
+        public void Delete(bool recursive = false) => Info.Delete(recursive);
+        public IDirectoryInfo CreateSubdirectory(string directoryName) => new DiskDirectoryInfo(Info.CreateSubdirectory(directoryName));
+        public override void MoveTo(string destinationName) => Info.MoveTo(destinationName);
+
+        static IFileSystemInfo Wrap(FileSystemInfo info)
         {
             var file = info as FileInfo;
             return file != null ? (IFileSystemInfo)new DiskFileInfo(file) : new DiskDirectoryInfo((DirectoryInfo)info);
         }
-    }
-
-    public class DiskFileInfo : DiskFileSystemInfo, IFileInfo
-    {
-        readonly FileInfo file;
-
-        public DiskFileInfo(string path) : this(new FileInfo(path)) { }
-
-        public DiskFileInfo(FileInfo file) : base(file)
-        {
-            this.file = file;
-        }
-
-        public IDirectoryInfo Directory => new DiskDirectoryInfo(file.Directory);
-        public string Extension => file.Extension;
-        public long Length => file.Length;
-        public string DirectoryName => file.DirectoryName;
-        public DateTime LastWriteTimeUtc { get => file.LastWriteTimeUtc; set => file.LastWriteTimeUtc = value; }
-        public bool IsReadOnly { get => file.IsReadOnly; set => file.IsReadOnly = value; }
-        public DateTime LastWriteTime => file.LastWriteTime;
-        public TextReader OpenText() => file.OpenText();
-        public IFileInfo CopyTo(string destinationName, bool overwrite = false) => new DiskFileInfo(file.CopyTo(destinationName, overwrite));
-        public void Delete() => file.Delete();
-        public Stream Open(FileMode mode, FileAccess access, FileShare share) => file.Open(mode, access, share);
-        public Stream OpenRead() => file.OpenRead();
-        public Stream OpenWrite() => file.OpenWrite();
-        public Stream Create() => file.Create();
-        public void Replace(string destinationFileName, string destinationBackupFileName) => file.Replace(destinationFileName, destinationBackupFileName);
-        public override void MoveTo(string destinationName) => file.MoveTo(destinationName);
-    }
-
-    public class DiskDirectoryInfo : DiskFileSystemInfo, IDirectoryInfo
-    {
-        readonly DirectoryInfo directory;
-
-        public DiskDirectoryInfo(string path) : this(new DirectoryInfo(path)) { }
-
-        public DiskDirectoryInfo(DirectoryInfo directory) : base(directory)
-        {
-            this.directory = directory;
-        }
-
-        public IDirectoryInfo Root => new DiskDirectoryInfo(directory.Root);
-        public IDirectoryInfo Parent => directory.Parent == null ? null : new DiskDirectoryInfo(directory.Parent);
-        public IFileInfo CreateChildFileInfo(string fileName) => new DiskFileInfo(Path.Combine(directory.FullName, fileName));
-        public IDirectoryInfo CreateChildDirectoryInfo(string directoryName) => new DiskDirectoryInfo(Path.Combine(directory.FullName, directoryName));
-        public IFileInfo[] GetFiles() => GetFiles("*");
-        public IFileInfo[] GetFiles(string pattern) => directory.GetFiles(pattern).Select(f => (IFileInfo)new DiskFileInfo(f)).ToArray();
-        public IDirectoryInfo[] GetDirectories() => directory.GetDirectories().Select(d => (IDirectoryInfo)new DiskDirectoryInfo(d)).ToArray();
-        public IFileSystemInfo[] GetFileSystemInfos() => GetFileSystemInfos("*");
-        public IFileSystemInfo[] GetFileSystemInfos(string pattern) => directory.GetFileSystemInfos(pattern).Select(Wrap).ToArray();
-        public bool Contains(string filename) => File.Exists(Path.Combine(directory.FullName, filename));
-        public void Create() => directory.Create();
-        public void Delete(bool recursive = false) => directory.Delete(recursive);
-        public IDirectoryInfo CreateSubdirectory(string directoryName) => new DiskDirectoryInfo(directory.CreateSubdirectory(directoryName));
-        public override void MoveTo(string destinationName) => directory.MoveTo(destinationName);
     }
 }

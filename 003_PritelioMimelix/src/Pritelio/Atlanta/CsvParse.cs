@@ -103,7 +103,7 @@ namespace Pritelio.Atlanta.CsvParse
             int i = 0;
             while (true)
             {
-                while (i < line.Length && trimSpaces && char.IsWhiteSpace(line[i]) && line[i] != delimiter) i++;
+                i = SkipSpaces(line, i);
                 if (i < line.Length && line[i] == quote)
                 {
                     i++;
@@ -132,7 +132,7 @@ namespace Pritelio.Atlanta.CsvParse
                         else
                             field.Append(line[i++]);
                     }
-                    while (i < line.Length && trimSpaces && char.IsWhiteSpace(line[i]) && line[i] != delimiter) i++;
+                    i = SkipSpaces(line, i);
                     if (i < line.Length && line[i] != delimiter)
                         throw new MalformedCsvException(Describe("has text after a closing quote"));
                 }
@@ -151,6 +151,12 @@ namespace Pritelio.Atlanta.CsvParse
                     return fields.ToArray();
                 i++;
             }
+        }
+
+        int SkipSpaces(string line, int i)
+        {
+            while (i < line.Length && trimSpaces && char.IsWhiteSpace(line[i]) && line[i] != delimiter) i++;
+            return i;
         }
 
         string Describe(string problem)

@@ -69,6 +69,8 @@ namespace Tests
                 for (int x = 0; x < written.Width; x++)
                     Assert.InRange(written.GetPixelValueUncheckedS(x, y) - original.GetPixelValueUncheckedS(y, original.Height - 1 - x), -1, 0);
             AssertSamePixels(original, new ImageTransformRotate90Anticlockwise().CreateTransformed(rotated));
+            AssertSamePixels(rotated, Nipl.Rotate90CW(image));
+            AssertSamePixels(image, Nipl.Rotate90CCW(rotated));
             Directory.SetCurrentDirectory(Path.GetTempPath());
             dir.Delete(true);
         }
@@ -256,6 +258,12 @@ namespace Tests
             Assert.Equal(image.Size, list.Apply(image.Size));
             var halfTurn = new ImageTransformFlipVertical().CreateTransformed(new ImageTransformFlipHorizontal().CreateTransformed(image));
             AssertSamePixels(halfTurn, list.Apply(image));
+            var evenHeight = new ImageMemory(3, 4, ImageMemoryDepth.EightBit);
+            for (int y = 0; y < 4; y++)
+                evenHeight.SetPixelValueXY((ushort)y, 1, y);
+            var flipped = Nipl.FlipY(evenHeight);
+            for (int y = 0; y < 4; y++)
+                Assert.Equal(3 - y, flipped.GetPixelValueUncheckedS(1, y));
         }
     }
 }

@@ -1774,7 +1774,7 @@ namespace CALTADEX.ImageKit {
 
             var img = newMem.ImageRows;
             var max = img.Length - 1;
-            for (int i = 0, half = max / 2; i < half; i++) {
+            for (int i = 0, half = img.Length / 2; i < half; i++) {
                 var tmp = img[i];
                 img[i] = img[max - i];
                 img[max - i] = tmp;
@@ -1784,11 +1784,11 @@ namespace CALTADEX.ImageKit {
         }
 
         public static ImageMemory Rotate90CW(ImageMemory mem) {
-            return mem;
+            return new ImageTransformRotate90Clockwise().CreateTransformed(mem);
         }
 
         public static ImageMemory Rotate90CCW(ImageMemory mem) {
-            return mem;
+            return new ImageTransformRotate90Anticlockwise().CreateTransformed(mem);
         }
     }
 }

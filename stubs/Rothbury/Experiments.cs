@@ -63,10 +63,22 @@ namespace Pritelio.Rothbury.Hornet
             foreach (var feature in reference.Features) Features.Add(feature);
         }
 
-        internal static HornetExperiment FromXml(XElement root, string name, string extension)
+        /// <summary>
+        /// Reads an experiment's XML file; one that is not XML fails to load.
+        /// </summary>
+        internal static HornetExperiment Load(string path, string name)
         {
+            XElement root;
+            try
+            {
+                root = XDocument.Load(path).Root;
+            }
+            catch (System.Xml.XmlException e)
+            {
+                throw new ExperimentLoadException(e.Message, e);
+            }
             var setupType = (string)root.Attribute("SetupType");
-            var experiment = new HornetExperiment((string)root.Attribute("Name") ?? name, extension,
+            var experiment = new HornetExperiment((string)root.Attribute("Name") ?? name, ".experiment",
                 setupType == null ? ExperimentSetupType.Standard : (ExperimentSetupType)Enum.Parse(typeof(ExperimentSetupType), setupType));
             foreach (var feature in root.Descendants("Feature")) experiment.Features.Add((string)feature.Attribute("Id") ?? feature.Value);
             return experiment;
@@ -128,14 +140,7 @@ namespace Pritelio.Rothbury.Hornet
             }
             var experimentFile = directory.CreateChildFileInfo("experiment.xml");
             if (!experimentFile.Exists) return null;
-            try
-            {
-                return HornetExperiment.FromXml(XDocument.Load(experimentFile.FullName).Root, Path.GetFileNameWithoutExtension(name), ".experiment");
-            }
-            catch (System.Xml.XmlException e)
-            {
-                throw new ExperimentLoadException(e.Message, e);
-            }
+            return HornetExperiment.Load(experimentFile.FullName, Path.GetFileNameWithoutExtension(name));
         }
 
         ZipArchive Open()
@@ -167,17 +172,7 @@ namespace Pritelio.Rothbury.Hornet
 
     public class LegacyAlignmentExperimentLoader<TFactory> where TFactory : IHornetExperimentFactory, new()
     {
-        public IExperiment Load(IFileInfo file, IProgress progress)
-        {
-            try
-            {
-                return HornetExperiment.FromXml(XDocument.Load(file.FullName).Root, file.NameWithoutExtension, ".experiment");
-            }
-            catch (System.Xml.XmlException e)
-            {
-                throw new ExperimentLoadException(e.Message, e);
-            }
-        }
+        public IExperiment Load(IFileInfo file, IProgress progress) => HornetExperiment.Load(file.FullName, file.NameWithoutExtension);
     }
 
     public class ExperimentLoadException : Exception

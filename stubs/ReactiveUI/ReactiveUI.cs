@@ -7,6 +7,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq.Expressions;
+using System.Reactive;
 using System.Reactive.Linq;
 
 namespace ReactiveUI
@@ -66,9 +67,13 @@ namespace ReactiveUI
         {
             var name = NameOf(property);
             var getter = property.Compile();
-            return Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => This.PropertyChanged += h, h => This.PropertyChanged -= h)
-                .Where(e => e.EventArgs.PropertyName == name)
-                .Select(_ => (IObservedChange<TSender, TValue>)new ObservedChange<TSender, TValue>(This, name, getter(This)));
+            return This.PropertyChanges(name).Select(_ => (IObservedChange<TSender, TValue>)new ObservedChange<TSender, TValue>(This, name, getter(This)));
+        }
+
+        internal static IObservable<EventPattern<PropertyChangedEventArgs>> PropertyChanges(this INotifyPropertyChanged source, string name)
+        {
+            return Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => source.PropertyChanged += h, h => source.PropertyChanged -= h)
+                .Where(e => e.EventArgs.PropertyName == name);
         }
 
         /// <summary>The current value of the property, then each change, passed through the selector.</summary>
@@ -99,12 +104,7 @@ namespace ReactiveUI
     {
         public IObservable<int> CollectionCountChanged
         {
-            get
-            {
-                return Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)
-                    .Where(e => e.EventArgs.PropertyName == "Count")
-                    .Select(_ => Count);
-            }
+            get { return this.PropertyChanges("Count").Select(_ => Count); }
         }
     }
 }

@@ -54,6 +54,10 @@ namespace Pritelio.SameSpots.ProteinImporting.CsvProteinImporting
                 {
                     TellUserThatTheFileWasNotFound(FileToImport);
                 }
+                catch (DirectoryNotFoundException)
+                {
+                    TellUserThatTheFileWasNotFound(FileToImport);
+                }
             }
             else
             {

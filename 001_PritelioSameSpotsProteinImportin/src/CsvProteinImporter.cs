@@ -53,7 +53,7 @@ namespace Pritelio.SameSpots.ProteinImporting.CsvProteinImporting
                 int? proteinURLColumnIndex = null;
                 foreach (string[] line in reader)
                 {
-                    if (!string.IsNullOrWhiteSpace(line.FirstOrDefault()))
+                    if (line.Any(field => !string.IsNullOrWhiteSpace(field)))
                     {
                         if (spotNumberColumnIndex == null)
                         {

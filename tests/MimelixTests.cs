@@ -43,6 +43,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PickCategoryAddedInABatchRaisesChangedWhenItChanges()
+        {
+            var categories = new CategoryCollection();
+            var pick = new PickCategory(PickState.NotPick);
+            categories.AddRange(new ICategory[] { pick });
+            var changed = new List<ICategory>();
+            categories.Changed += (sender, e) => changed.Add(e.Item);
+            pick.Locked = true;
+            Assert.Equal(new ICategory[] { pick }, changed);
+        }
+
+        [Fact]
         public void CategoryCollectionRefusesTagOfAnotherImageStyle()
         {
             var categories = new CategoryCollection(CustomCategoryImageStyle.Pie);

@@ -52,15 +52,35 @@ namespace Tests
             Assert.Empty(errors);
         }
 
+        class Row : java.util.Map
+        {
+            public object get(object key) => (string)key == "FILE_NAME" ? "gel1" : null;
+        }
+
+        class Columns : java.util.List
+        {
+            public object[] toArray() => new object[] { new com.healthmarketscience.jackcess.Column("FILE_NAME"), new com.healthmarketscience.jackcess.Column("Dose") };
+        }
+
+        [Fact]
+        public void AccessListCellWithNoValueIsInNoGroup()
+        {
+            var metadata = new ImportSampleMetadataFromFile(this, this).ExtractMassLynxSampleList<object, Row[]>(null, (database, table) => new[] { new Row() }, table => new Columns());
+            Assert.Equal(new[] { "Dose" }, metadata.KeyNames);
+            Assert.Empty(metadata.GroupByKey("Dose"));
+        }
+
         [Fact]
         public void UnreadableListsAreReportedAndGiveNothing()
         {
             Assert.Null(Import(".txt", "File,Dose\n"));
             Assert.Null(Import(".csv", "File,Dose\ngel1\n"));
             Assert.Null(Import(".spl", "not an Access file"));
+            Assert.Null(Import(".csv", "File,Dose\ngel1,high,extra\n"));
             Assert.Equal("Unrecognised file format.", errors[0]);
             Assert.Equal("Import failed.: Unable to import the sample list.", errors[1]);
             Assert.Equal("Import failed.: Unable to import the sample list", errors[2]);
+            Assert.Equal(errors[1], errors[3]);
         }
     }
 }

@@ -61,6 +61,11 @@ namespace com.healthmarketscience.jackcess
             return new Database(file.Path);
         }
 
+        // Nothing is held open between reads: mdb-export runs once for each table.
+        public void close()
+        {
+        }
+
         public Table getTable(string name)
         {
             var start = new ProcessStartInfo("mdb-export", "\"" + path + "\" \"" + name + "\"")
@@ -122,7 +127,7 @@ namespace com.healthmarketscience.jackcess
     {
         readonly string name;
 
-        internal Column(string name)
+        public Column(string name)
         {
             this.name = name;
         }

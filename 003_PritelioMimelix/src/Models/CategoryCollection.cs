@@ -112,6 +112,7 @@ namespace Pritelio.Mimelix.Models
             foreach (ICategory category in toAdd)
             {
                 AddCategory(category); 
+                HookUpChangedEvent(category);
             }
             // One Changed is raised for the whole batch, with a null category.
             FireChanged(null);
@@ -184,7 +185,7 @@ namespace Pritelio.Mimelix.Models
             foreach (var tag in this.Where(tag => !(tag is PickCategory)))
             {
                 builder.AppendFormat("{0}", tag.Name.ToExcelFriendly());
-                if (tag != this.Last())
+                if (tag != this.Last(last => !(last is PickCategory)))
                     builder.Append("; ");
             }
 
@@ -275,7 +276,11 @@ namespace Pritelio.Mimelix.Models
             // name never raise Changed.
             var pickCategory = category as PickCategory;
             if (pickCategory != null)
+            {
+                // Unhooked first, so that a category added twice is still hooked only once.
+                pickCategory.PropertyChanged -= category_Changed;
                 pickCategory.PropertyChanged += category_Changed;
+            }
         }
 
         private void UnhookChangeEvent(ICategory category)

@@ -98,7 +98,7 @@ namespace Pritelio.Mimelix.Models
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Unable_to_import_the_sample_list_,
                     Properties.Resources.ImportSampleMetadataFromFile_ImportCommaSeparatedSampleList_Import_failed, false);
             }
-            catch (CsvParse.MissingFieldCsvException exception)
+            catch (CsvParse.MalformedCsvException exception)
             {
                 errorDialog.Show(ExceptionFeedbackArea.ImportExperimentDesign,
                     exception,
@@ -113,10 +113,16 @@ namespace Pritelio.Mimelix.Models
             try
             {
                 var database = com.healthmarketscience.jackcess.Database.open(new java.io.File(file.FullName));
-
-                return ExtractMassLynxSampleList(database,
-                    (d, t) => database.getTable(t),
-                    t => t.getColumns());
+                try
+                {
+                    return ExtractMassLynxSampleList(database,
+                        (d, t) => database.getTable(t),
+                        t => t.getColumns());
+                }
+                finally
+                {
+                    database.close();
+                }
             }
             catch (java.lang.Exception exception)
             {
@@ -133,8 +139,14 @@ namespace Pritelio.Mimelix.Models
             try
             {
                 var database = com.healthmarketscience.jackcess.Database.open(new java.io.File(file.FullName));
-
-                return GetNormalizationFromMassLynxSampleList(database, (d, t) => database.getTable(t));
+                try
+                {
+                    return GetNormalizationFromMassLynxSampleList(database, (d, t) => database.getTable(t));
+                }
+                finally
+                {
+                    database.close();
+                }
             }
             catch (java.lang.Exception)
             {
@@ -173,7 +185,7 @@ namespace Pritelio.Mimelix.Models
             IEnumerable<SampleValue> cells)
         {
             var lookup = cells.ToList().GroupBy(c => c.Column).ToDictionary(v => v.Key,
-                v => v.GroupBy(x => x.Value).ToDictionary(g => g.Key, g => g.Select(a => a.Sample).ToList().AsEnumerable()));
+                v => v.Where(x => x.Value != null).GroupBy(x => x.Value).ToDictionary(g => g.Key, g => g.Select(a => a.Sample).ToList().AsEnumerable()));
             return lookup;
         }
 

@@ -8,10 +8,12 @@ namespace Pritelio.Mimelix.Views
 	public class ForcedRangeLinearAxis : LinearAxis
 	{
 		public static readonly DependencyProperty ForcedMinimumProperty =
-			DependencyProperty.Register( "ForcedMinimum", typeof( double? ), typeof( ForcedRangeLinearAxis ), new PropertyMetadata( null ) );
+			DependencyProperty.Register( "ForcedMinimum", typeof( double? ), typeof( ForcedRangeLinearAxis ),
+				new PropertyMetadata( null, ( d, e ) => ( ( ForcedRangeLinearAxis )d ).ProtectedMinimum = ( double? )e.NewValue ) );
 
 		public static readonly DependencyProperty ForcedMaximumProperty =
-			DependencyProperty.Register( "ForcedMaximum", typeof( double? ), typeof( ForcedRangeLinearAxis ), new PropertyMetadata( null ) );
+			DependencyProperty.Register( "ForcedMaximum", typeof( double? ), typeof( ForcedRangeLinearAxis ),
+				new PropertyMetadata( null, ( d, e ) => ( ( ForcedRangeLinearAxis )d ).ProtectedMaximum = ( double? )e.NewValue ) );
 
 		public double? ForcedMaximum
 		{

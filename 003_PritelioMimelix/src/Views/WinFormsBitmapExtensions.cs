@@ -30,14 +30,16 @@ namespace Pritelio.Mimelix.Views
 
         public static BitmapSource ToOpaqueImageSource(this Bitmap bitmap)
         {
-            using (var forceTransparentColorsOpaqueBitmap = new Bitmap(bitmap))
+            using (var forceTransparentColorsOpaqueBitmap = (Bitmap)bitmap.Clone())
             {
-                for (int i = 0; i < forceTransparentColorsOpaqueBitmap.Palette.Entries.Length; i++)
+                var palette = forceTransparentColorsOpaqueBitmap.Palette;
+                for (int i = 0; i < palette.Entries.Length; i++)
                 {
-                    var oldColor = bitmap.Palette.Entries[i];
+                    var oldColor = palette.Entries[i];
                     var newColor = Color.FromArgb(255, oldColor);
-                    forceTransparentColorsOpaqueBitmap.Palette.Entries[i] = newColor;
+                    palette.Entries[i] = newColor;
                 }
+                forceTransparentColorsOpaqueBitmap.Palette = palette;
 
                 return forceTransparentColorsOpaqueBitmap.ToImageSource();
             }

@@ -25,7 +25,7 @@ namespace CALTADEX.ImageKit
                 {
                     values[pixel]++;
                 }
-                totalValues += row.Length;
+                totalValues += row.Sum(pixel => (long)pixel);
             }
         }
 
@@ -101,7 +101,7 @@ namespace CALTADEX.ImageKit
                         return i;
                     }
                 }
-                return values.Length;
+                return values.Length - 1;
             }
         }
 

@@ -163,7 +163,7 @@ namespace CALTADEX.ImageKit
             }
             else if (area.Height < this.Height)
             {
-                newImage = newImage.SubArea(new Rectangle(0, 0, this.Width, area.Height));
+                newImage = newImage.SubArea(new Rectangle(0, 0, newImage.Width, area.Height));
             }
 
             return newImage;
@@ -316,7 +316,8 @@ namespace CALTADEX.ImageKit
                 var line = new byte[Width];
                 for (int i = 0; i < Height; i++)
                 {
-                    stream.Read(line, 0, Width);
+                    if (CalibrationTable.ReadBlock(stream, line) != Width)
+                        throw new ImageLoadException("IncompleteBlock");
                     for (int j = 0; j < Width; j++)
                         SetPixelValueUnchecked(line[j], j, i);
                 }
@@ -326,7 +327,8 @@ namespace CALTADEX.ImageKit
                 var line = new byte[WidthStep];
                 for (int i = 0; i < Height; i++)
                 {
-                    stream.Read(line, 0, WidthStep);
+                    if (CalibrationTable.ReadBlock(stream, line) != WidthStep)
+                        throw new ImageLoadException("IncompleteBlock");
                     ByteArrayToLine(i, line);
                 }
             }

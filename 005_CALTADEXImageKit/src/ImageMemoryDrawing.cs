@@ -80,9 +80,9 @@ namespace CALTADEX.ImageKit
                     segmentFillCount++;
                     x--;
                 }
-                if (segmentFillCount > 0 && x < minSeenX)
+                if (segmentFillCount > 0 && x + 1 < minSeenX)
                 {
-                    minSeenX = x;
+                    minSeenX = x + 1;
                 }
 
                 bool skip;
@@ -317,6 +317,7 @@ namespace CALTADEX.ImageKit
                 stepYPrime = diffy/Math.Abs(diffy);
             }
             var startPoint = new Point(x1, y1);
+            image.SetPixelValueXY(color, startPoint.X, startPoint.Y);
            
             if (Math.Abs(diffx) >= Math.Abs(diffy))
             {

@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using System.IO;
+using CALTADEX.ImageKit.Internal;
 
 namespace CALTADEX.ImageKit
 {
@@ -79,7 +80,8 @@ namespace CALTADEX.ImageKit
             var line = new byte[WidthStep];
             for (int i = 0; i < Height; i++)
             {
-                stream.Read(line, 0, WidthStep);
+                if (CalibrationTable.ReadBlock(stream, line) != WidthStep)
+                    throw new ImageLoadException("IncompleteBlock");
                 ByteArrayToLine(i, line);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Drawing;
 using sd=System.Drawing;
 
@@ -13,13 +14,14 @@ namespace CALTADEX.ImageKit
 
         public override int GetHashCode()
         {
-            return range.GetHashCode() ^ imageMemory.GetHashCode() ^ (name ?? "").GetHashCode() ^
+            return range.GetHashCode() ^ (imageMemory == null ? 0 : imageMemory.GetHashCode()) ^ (name ?? "").GetHashCode() ^
                    colorSpectrum.GetHashCode();
         }
 
         public override bool Equals(object obj)
         {
-            return GetHashCode() == obj.GetHashCode();
+            return obj is imageComponent_t other && range.Equals(other.range) && imageMemory == other.imageMemory &&
+                   name == other.name && colorSpectrum.Equals(other.colorSpectrum);
         }
     }
 
@@ -27,12 +29,13 @@ namespace CALTADEX.ImageKit
     {
         public override int GetHashCode()
         {
-           return notches.GetHashCode();
+           return notches == null ? 0 : notches.Aggregate(0, (hash, notch) => hash * 31 ^ notch.GetHashCode());
         }
 
         public override bool Equals(object obj)
         {
-            return GetHashCode() == obj.GetHashCode();
+            return obj is colorSpectrum_t other &&
+                   (notches == null ? other.notches == null : other.notches != null && notches.SequenceEqual(other.notches));
         }
 
         public  static readonly  colorSpectrum_t def = new colorSpectrum_t

@@ -671,14 +671,17 @@ namespace CALTADEX.ImageKit {
         public static void Convolve<T>(int multiplier, ImageMemoryX<T> sourceImage, ImageMemoryX<T> destinationImage, double[] convolutionMatrix)  {
             if (sourceImage.Width != destinationImage.Width || sourceImage.Height != destinationImage.Height) {
                 throw new ArgumentException("ImagesMustBeSameSize");
-            } else if (convolutionMatrix.Length == 25) {
-                // in-place operation is assumed-ok
+            }
+            if (sourceImage == destinationImage) {
+                // Each column's worker reads its neighbours' columns, so an in-place call reads from a copy.
+                sourceImage = sourceImage.Clone();
+            }
+            if (convolutionMatrix.Length == 25) {
                 Convolve5x5(multiplier, sourceImage, destinationImage, new FilterMatrix(convolutionMatrix));
             } else if (convolutionMatrix.Length == 9) {
                 if (multiplier != 1) {
                     throw new ArgumentException("UnsupportedMultiplier");
                 } else {
-                    // in-place operation is assumed-ok
                     Convolve3x3(sourceImage, destinationImage, new FilterMatrix(convolutionMatrix));
                 }
             } else {
@@ -1086,15 +1089,15 @@ namespace CALTADEX.ImageKit {
         }
 
         public static void WarpBilinear(ImageMemoryX<UInt16> source, ImageMemory destination, Quadrilateral sourceArea, Rectangle destinationArea, Interpolation interpolate) {
-            int maximumX = source.Width - 1;
-            int maximumY = source.Height - 1;
+            int sourceWidth = source.Width;
+            int sourceHeight = source.Height;
 
             switch (interpolate) {
                 case Interpolation.NearestNeighbor:
-                    WarpBilinearNearestNeighbor(source, destination, maximumX, maximumY, sourceArea, destinationArea, destinationArea);
+                    WarpBilinearNearestNeighbor(source, destination, sourceWidth, sourceHeight, sourceArea, destinationArea, destinationArea);
                     break;
                 case Interpolation.Cubic:
-                    WarpBilinearCubic(source, destination, maximumX, maximumY, sourceArea, destinationArea, destinationArea);
+                    WarpBilinearCubic(source, destination, sourceWidth, sourceHeight, sourceArea, destinationArea, destinationArea);
                     break;
                 default:
                     throw new ArgumentException("InterpolationNotSupported", "interpolate");
@@ -1400,7 +1403,7 @@ namespace CALTADEX.ImageKit {
                 throw new ArgumentException("SourceAndDestinationCannotBeTheSameImage");
             }
 
-            if (sourceImage.Width < 5 || destinationImage.Height < 5) {
+            if (sourceImage.Width < 5 || sourceImage.Height < 5 || destinationImage.Width < 5 || destinationImage.Height < 5) {
                 interpolate = Interpolation.NearestNeighbor;
             }
 

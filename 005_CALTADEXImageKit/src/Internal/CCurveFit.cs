@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CALTADEX.ImageKit.Internal
 {
@@ -182,6 +183,7 @@ namespace CALTADEX.ImageKit.Internal
             }
             double num;
             double num2;
+            var zeroOutputs = m_pcptPoints.Take(m_wPtCount).Select(point => FLOATS_EQUAL(point.GetOutput(), 0.0)).ToArray();
             switch (m_usFitType)
             {
                 default:
@@ -283,11 +285,10 @@ namespace CALTADEX.ImageKit.Internal
                     {
                         ptr[0] = m_pcptPoints[(m_wPtCount - 1) / 2].GetOutput();
                         ptr[1] = (m_wPtCount - 1) / 2;
-                        var num4 = Math.Log(ptr[0] / m_pcptPoints[(m_wPtCount - 1)
-                                                         / 2
-                                                         - 5].GetOutput());
+                        var sidePoint = Math.Max(0, (m_wPtCount - 1) / 2 - 5);
+                        var num4 = Math.Log(ptr[0] / m_pcptPoints[sidePoint].GetOutput());
                         var num5 = Math.Sqrt(num4);
-                        ptr[2] = Math.Abs(((m_wPtCount - 1) / 2 - 5
+                        ptr[2] = Math.Abs((sidePoint
                                            - ptr[1]) / num5);
                         SetFunctionParameters(ptr, 3);
                         break;
@@ -365,7 +366,7 @@ namespace CALTADEX.ImageKit.Internal
             {
                 for (var i = 0; i < m_wPtCount; i++)
                 {
-                    var output = Math.Exp(m_pcptPoints[i].GetOutput());
+                    var output = zeroOutputs[i] ? 0.0 : Math.Exp(m_pcptPoints[i].GetOutput());
                     m_pcptPoints[i].SetOutput(output);
                 }
             }

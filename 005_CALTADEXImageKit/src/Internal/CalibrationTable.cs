@@ -188,7 +188,7 @@ namespace CALTADEX.ImageKit.Internal
         /// Loops because Stream.Read may return fewer bytes than requested. It stops at end of
         /// stream and returns the total, so callers can detect a short block.
         /// </summary>
-        private static int ReadBlock(Stream stream, byte[] buffer)
+        internal static int ReadBlock(Stream stream, byte[] buffer)
         {
             var total = 0;
             while (total < buffer.Length)

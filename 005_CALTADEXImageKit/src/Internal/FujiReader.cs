@@ -94,7 +94,7 @@ namespace CALTADEX.ImageKit.Internal
 			{
 				for (int columnIndex = 0; columnIndex < width; columnIndex++)
 				{
-					if (imageStream.Read(wordBuffer, 0, wordBuffer.Length) != wordBuffer.Length)
+					if (CalibrationTable.ReadBlock(imageStream, wordBuffer) != wordBuffer.Length)
 						throw new ImageLoadException("IncompleteBlock");
 
 					var pixelValue = ByteOrdering.Motorola.ToUInt16(wordBuffer, 0);

@@ -114,7 +114,6 @@ namespace CALTADEX.ImageKit.Internal
 
 			ProcessTagNLDCurveParams(paramsData);
 			ProcessTagNLDCurvePoints(curvePointData);
-			m_bCalibrationPointsAreLocked = !m_bCalibrationPointsAreLocked;
 		}
 
 
@@ -388,7 +387,7 @@ namespace CALTADEX.ImageKit.Internal
 			{
 				return;
 			}
-			if (m_pSamplePoints != null)
+			if (m_pSamplePoints != null && m_pSamplePoints != points)
 			{
 				m_pSamplePoints.Clear();
 			}

@@ -44,7 +44,7 @@ namespace CALTADEX.ImageKit.Internal
 
         public Point ToPoint()
         {
-            return new Point((int)(X + 0.5), (int)(Y + 0.5));
+            return new Point((int)Math.Floor(X + 0.5), (int)Math.Floor(Y + 0.5));
         }
 
         public static PointDouble Empty

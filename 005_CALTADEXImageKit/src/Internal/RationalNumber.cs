@@ -53,7 +53,7 @@ namespace CALTADEX.ImageKit.Internal
                 throw new ArgumentOutOfRangeException("value");
 
             denominator = 1;
-            while (denominator < denominatorLimit && value * denominator * 2 <= Int32.MaxValue)
+            while (denominator < denominatorLimit && Math.Abs(value) * denominator * 2 <= Int32.MaxValue)
                 denominator *= 2;
 
             numerator = (int)(value * denominator);

@@ -240,15 +240,20 @@ namespace CALTADEX.ImageKit.Internal
             }
         }
 
+        // Differencing starts again at each row of a strip, or of a tile.
+        private int DifferencingRunWidth => tiffTags.ContainsKey(TagId.TileWidth) ? (int)ReadNumericValue(tiffTags[TagId.TileWidth]) : imageMemory.Width;
+
         private void FixByteDifferences()
         {
             int width = imageMemory.Width;
             int height = imageMemory.Height;
+            int runWidth = DifferencingRunWidth;
             for (int yCounter = 0; yCounter < height; yCounter++)
             {
                 int sum = 0;
                 for (int xCounter = 0; xCounter < width; xCounter++)
                 {
+                    if (xCounter % runWidth == 0) sum = 0;
                     sbyte delta = (sbyte)imageMemory.GetPixelValueUncheckedS(xCounter, yCounter);
                     sum += delta;
                     imageMemory.SetPixelValueUnchecked((ushort)(sum & 0x0ff), xCounter, yCounter);
@@ -260,11 +265,13 @@ namespace CALTADEX.ImageKit.Internal
         {
             int width = imageMemory.Width;
             int height = imageMemory.Height;
+            int runWidth = DifferencingRunWidth;
             for (int yCounter = 0; yCounter < height; yCounter++)
             {
                 int sum = 0;
                 for (int xCounter = 0; xCounter < width; xCounter++)
                 {
+                    if (xCounter % runWidth == 0) sum = 0;
                     short delta = (short) imageMemory.GetPixelValueUncheckedS(xCounter, yCounter);
                     sum += delta;
                     imageMemory.SetPixelValueUnchecked((ushort)(sum & 0xffff), xCounter, yCounter);
@@ -393,7 +400,7 @@ namespace CALTADEX.ImageKit.Internal
                 default:
                     throw new ImageLoadException("UnsupportedFormat");
             }
-            if (samples == 3 && bitsPerPixel > 16)
+            if (bitsPerPixel < 8 || samples == 3 && bitsPerPixel > 16)
             {
                 throw new ImageLoadException("UnsupportedFormat");
             }

@@ -38,6 +38,7 @@ namespace CALTADEX.ImageKit.Internal
             {
                 AddItem(transform);
             }
+            OnChanged();
         }
 
         public void Add(IImageTransform transform)

@@ -226,12 +226,16 @@ namespace CALTADEX.ImageKit.Internal
       : base (info, context)
     {
       this.scalableCropRectangle = (ScalableCropRectangle)info.GetValue ("scalableCropRectangle", typeof (ScalableCropRectangle));
+      foreach (SerializationEntry entry in info)
+        if (entry.Name == "PlainRect")
+          this.PlainRect = (Rectangle?)entry.Value;
     }
 
     [SecurityPermission (SecurityAction.Demand, SerializationFormatter = true)]
     public override void GetObjectData (SerializationInfo info, StreamingContext context)
     {
       info.AddValue ("scalableCropRectangle", this.scalableCropRectangle);
+      info.AddValue ("PlainRect", this.PlainRect);
     }
 
     readonly ScalableCropRectangle scalableCropRectangle;
@@ -266,7 +270,7 @@ namespace CALTADEX.ImageKit.Internal
 
     public Rectangle Crop (Rectangle imageRectangle)
     {
-      return this.scalableCropRectangle.Crop (imageRectangle);
+      return PlainRect ?? this.scalableCropRectangle.Crop (imageRectangle);
     }
 
     public ScalableCropRectangle ScalableCropRectangle

@@ -68,7 +68,7 @@ _____________________________________________________
                 return 0;
             }
 
-            double k1 = Math.Pow(10, latitude / 2.0) * (100.0 / resX) * (100.0 / resX) / 100;
+            double k1 = Math.Pow(10, latitude / 2.0) * (100.0 / resX) * (100.0 / resX) * sensitivity / 100;
             double k2 = Math.Pow(2, bpp) / latitude;
             double k3 = 65535 / (LApowHalf(65535, k2, k1) - LApowHalf(0, k2, k1));
             double k4 = -k3 * LApowHalf(0, k2, k1);

@@ -92,6 +92,8 @@ namespace CALTADEX.ImageKit.Internal.Fuji {
                         originalImageKey = comment.Substring(dataStartIndex + 32, 32);
                     }
                 }
+            } else {
+                software = comment;
             }
         }
 

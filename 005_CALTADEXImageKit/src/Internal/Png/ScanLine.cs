@@ -23,7 +23,7 @@ namespace CALTADEX.ImageKit.Internal.Png {
 
         public void Read(Stream stream) {
 
-            int read = stream.Read(scanBytes, 0, scanBytes.Length);
+            int read = CalibrationTable.ReadBlock(stream, scanBytes);
 
             if (read != scanBytes.Length) {
                 throw new ImageLoadException("IncompleteScanLines");

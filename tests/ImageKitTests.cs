@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using CALTADEX.ImageKit;
 using CALTADEX.ImageKit.Internal;
 using Xunit;
@@ -87,6 +88,7 @@ namespace Tests
             Assert.Equal("imaging test", loaded.Tags.Get(CustomTags.Software));
             Assert.Equal(300, loaded.Tags.Get(CustomTags.HorizontalResolution).DecimalValue);
             Assert.Equal(ResolutionUnit.Inch, loaded.Tags.Get(CustomTags.ResolutionUnit));
+            Assert.Equal(-3.5, new RationalNumber(-3.5).DecimalValue);
         }
 
         [Fact]
@@ -98,6 +100,10 @@ namespace Tests
             Assert.Equal(0, histogram.LowestPixelValue);
             Assert.Equal(6 * 37 + 3 * 11, histogram.HighestPixelValue);
             Assert.Equal(1, histogram.GetCountForIndex(6 * 37 + 3 * 11));
+            var added = new Histogram(255);
+            foreach (var pixel in image.Intensities)
+                added.Add(pixel);
+            Assert.Equal(added.ValueForVolumePercentile(50, -1), histogram.ValueForVolumePercentile(50, -1));
         }
 
         [Fact]
@@ -133,9 +139,17 @@ namespace Tests
             foreach (var raw in new[] { 10, 100, 200 })
                 points.Add(new CIntensityCalibrationSamplePoint { m_rawValue = raw, m_calibValue = 2 * raw + 1 });
             calibration.AddSamplePoints(points);
+            calibration.AddSamplePoints(calibration.GetSamplePoints());
             var table = calibration.CreateCalibrationTable(256);
             Assert.Equal(101, table.Calibrate(50), 3);
             Assert.Equal(301, table.Calibrate(150), 3);
+
+            calibration.CreateTagCurveParams();
+            calibration.CreateTagCurvePoints();
+            var loaded = new LabScanCalibration(calibration.IntensityCalParametersArray, calibration.IntensityCalCurvePointsArray, 8);
+            loaded.CreateTagCurveParams();
+            const int pointsAreUnlocked = 0x20;
+            Assert.Equal(calibration.IntensityCalParametersArray[2] & pointsAreUnlocked, loaded.IntensityCalParametersArray[2] & pointsAreUnlocked);
         }
 
         [Fact]
@@ -159,6 +173,10 @@ namespace Tests
             var middle = map(0.5);
             Assert.Equal(new Colori(255, 100, 50, 0), middle);
             Assert.Equal(Coloris.magenta, map(-0.1));
+            Assert.Equal(colorSpectrum_t.simple(Coloris.black, Coloris.cyan), colorSpectrum_t.simple(Coloris.black, Coloris.cyan));
+            Assert.NotEqual(colorSpectrum_t.def, colorSpectrum_t.simple(Coloris.black, Coloris.cyan));
+            Assert.Equal(default(imageComponent_t).GetHashCode(), new imageComponent_t().GetHashCode());
+            Assert.Equal(default(imageComponent_t), new imageComponent_t());
         }
     
         [Fact]
@@ -199,6 +217,13 @@ namespace Tests
             var filtered = new ImageMemory(9, 9, ImageMemoryDepth.EightBit);
             Nipl.MedianFilter(image, filtered, 5, 5, 2, 2);
             Assert.Equal(10, filtered.GetPixelValueUncheckedS(4, 4));
+
+            var blur = new double[9];
+            for (int i = 0; i < 9; i++) blur[i] = 1.0 / 9;
+            var blurred = new ImageMemory(9, 9, ImageMemoryDepth.EightBit);
+            Nipl.Convolve(1, image, blurred, blur);
+            Nipl.Convolve(1, image, image, blur);
+            AssertSamePixels(blurred, image);
         }
 
         [Fact]
@@ -211,6 +236,12 @@ namespace Tests
             for (int y = 0; y < larger.Height; y++)
                 for (int x = 0; x < larger.Width; x++)
                     Assert.Equal(1000, larger.GetPixelValueUncheckedS(x, y));
+
+            var source = Gradient(ImageMemoryDepth.SixteenBit);
+            var corners = new[] { new PointDouble(0, 0), new PointDouble(6, 0), new PointDouble(6, 4), new PointDouble(0, 4) };
+            var warped = new ImageMemory(7, 5, ImageMemoryDepth.SixteenBit);
+            Nipl.WarpBilinear(source, warped, new Quadrilateral(corners), new System.Drawing.Rectangle(0, 0, 6, 4), Interpolation.NearestNeighbor);
+            AssertSamePixels(source, warped);
         }
 
         [Fact]
@@ -222,6 +253,7 @@ namespace Tests
             Assert.Equal(7, image.GetPixelValueUncheckedS(2, 4));
             Assert.Equal(9, image.GetPixelValueUncheckedS(3, 2));
             Assert.Equal(0, image.GetPixelValueUncheckedS(4, 0));
+            Assert.Equal(0, ImageMemoryDrawing.FillWithin(image, 2, 4, 5, System.Drawing.Rectangle.Empty).Left);
         }
     
         [Fact]
@@ -246,8 +278,55 @@ namespace Tests
             FujiWriter.Write(read, writtenHeader, writtenPixels);
             Assert.Equal(pixels.ToArray(), writtenPixels.ToArray());
             AssertSamePixels(image, FujiReader.Read(new MemoryStream(writtenHeader.ToArray()), new MemoryStream(writtenPixels.ToArray()), ImageLoadSkipSections.None));
+
+            double FlarIntensity(int sensitivity) => FujiReader.Read(
+                new MemoryStream(System.Text.Encoding.ASCII.GetBytes("FLAR_IMAGE_FILE\nscan\n\n100\n100\n16\n\n\n" + sensitivity + "\n4\nd1\nd2\n\nreader\nnotes\nf\nw\ne\nn\nH,PN=1\nH,RN=1\n")),
+                new MemoryStream(new byte[] { 1, 0 }), ImageLoadSkipSections.None).GetIntensity(0, 0);
+            Assert.Equal(0.1, FlarIntensity(1000) / FlarIntensity(100), 6);
         }
     
+        [Fact]
+        public void CropAndResizeKeepTheAreaAsked()
+        {
+            var image = Gradient(ImageMemoryDepth.EightBit);
+            Assert.Equal(new System.Drawing.Size(9, 3), image.Resize(new System.Drawing.Rectangle(0, 0, 9, 3)).Size);
+            var area = new System.Drawing.Rectangle(1, 1, 3, 2);
+            var crop = new CropImageTransform(area);
+            Assert.Equal(area, crop.Crop(new System.Drawing.Rectangle(System.Drawing.Point.Empty, image.Size)));
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var saved = new MemoryStream();
+            formatter.Serialize(saved, crop);
+            saved.Position = 0;
+            var loaded = (CropImageTransform)formatter.Deserialize(saved);
+            Assert.Equal(area.Size, loaded.CreateTransformed(image).Size);
+        }
+
+        class OneByteAtATimeStream : MemoryStream
+        {
+            public OneByteAtATimeStream(byte[] bytes) : base(bytes) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, System.Math.Min(count, 1));
+        }
+
+        [Fact]
+        public void ShortReadsFillWholeRowsAndMissingDataOrSubByteDepthsAreRefused()
+        {
+            var image = Gradient(ImageMemoryDepth.SixteenBit);
+            var bytes = new MemoryStream();
+            image.WriteImageBytes(bytes);
+            var read = new ImageMemory(7, 5, ImageMemoryDepth.SixteenBit);
+            read.ReadImageBytes(new OneByteAtATimeStream(bytes.ToArray()));
+            AssertSamePixels(image, read);
+            Assert.Throws<ImageLoadException>(() => read.ReadImageBytes(new MemoryStream(new byte[10])));
+            var scanLine = new CALTADEX.ImageKit.Internal.Png.ScanLine(3, 1);
+            scanLine.Read(new OneByteAtATimeStream(new byte[] { 0, 1, 2, 3 }));
+
+            var tiff = ImageIO.write(Gradient(ImageMemoryDepth.EightBit));
+            var bitsPerSample = new byte[] { 2, 1, 3, 0, 1, 0, 0, 0, 8 };
+            int at = System.Linq.Enumerable.Range(0, tiff.Length).First(i => System.Linq.Enumerable.SequenceEqual(tiff.Skip(i).Take(9), bitsPerSample));
+            tiff[at + 8] = 1;
+            Assert.Throws<ImageLoadException>(() => new TiffReader().LoadTiff(new MemoryStream(tiff), ImageLoadSkipSections.None));
+        }
+
         [Fact]
         public void TransformListAppliesItsTransformsInOrder()
         {

@@ -328,6 +328,34 @@ namespace Tests
         }
 
         [Fact]
+        public void TiledTiffDifferencingStartsAgainInEachTile()
+        {
+            byte[] Lzw(params int[] codes)
+            {
+                var bits = string.Concat(codes.Select(code => System.Convert.ToString(code, 2).PadLeft(9, '0')));
+                bits = bits.PadRight((bits.Length + 7) / 8 * 8, '0');
+                return Enumerable.Range(0, bits.Length / 8).Select(i => System.Convert.ToByte(bits.Substring(i * 8, 8), 2)).ToArray();
+            }
+            var tiles = new[] { Lzw(256, 10, 10, 257), Lzw(256, 30, 10, 257) };
+            var tags = new uint[,] { { 256, 4 }, { 257, 1 }, { 258, 8 }, { 259, 5 }, { 262, 1 }, { 277, 1 }, { 317, 2 }, { 322, 2 }, { 323, 1 } };
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write(new byte[] { 73, 73, 42, 0, 8, 0, 0, 0 });
+            writer.Write((ushort)11);
+            for (int i = 0; i < 9; i++)
+            {
+                writer.Write((ushort)tags[i, 0]); writer.Write((ushort)4); writer.Write(1u); writer.Write(tags[i, 1]);
+            }
+            writer.Write((ushort)324); writer.Write((ushort)4); writer.Write(2u); writer.Write(146u);
+            writer.Write((ushort)325); writer.Write((ushort)4); writer.Write(2u); writer.Write(154u);
+            writer.Write(0u);
+            writer.Write(162u); writer.Write(162u + (uint)tiles[0].Length); writer.Write((uint)tiles[0].Length); writer.Write((uint)tiles[1].Length);
+            writer.Write(tiles[0]); writer.Write(tiles[1]);
+            var image = new TiffReader().LoadTiff(new MemoryStream(stream.ToArray()), ImageLoadSkipSections.None);
+            Assert.Equal(new ushort[] { 10, 20, 30, 40 }, image.ImageRow(0));
+        }
+
+        [Fact]
         public void TransformListAppliesItsTransformsInOrder()
         {
             var list = new TransformList();

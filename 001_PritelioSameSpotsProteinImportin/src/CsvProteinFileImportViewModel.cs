@@ -67,12 +67,11 @@ namespace Pritelio.SameSpots.ProteinImporting.CsvProteinImporting
 
         void BrowseForFile()
         {
-            FileInfo file = FileOpener.OpenFile(
+            FileToImport = FileOpener.OpenFile(
                 proteinFileImportDialog,
                 "Select Protein CSV File",
                 CsvFileType
                 );
-            FileToImport = file;
         }
 
         public FileInfo FileToImport

@@ -1,4 +1,3 @@
-using System.Linq;
 using Pritelio.Atlanta.MVVM;
 using SysIcons = System.Drawing.SystemIcons;
 

@@ -25,14 +25,12 @@ namespace Pritelio.SameSpots.ProteinImporting.CsvProteinImporting
             if (result != true)
                 return null;
 
-            FileInfo file = new FileInfo(fileDialog.FileName);
-            return file;
+            return new FileInfo(fileDialog.FileName);
         }
         public static string GetFilter(IEnumerable<FileType> fileTypes)
         {
-            string filter = fileTypes.Select(x => string.Format(CultureInfo.InvariantCulture, "{0} ({1})|{1}", x.Description, x.Extension))
+            return fileTypes.Select(x => string.Format(CultureInfo.InvariantCulture, "{0} ({1})|{1}", x.Description, x.Extension))
                 .Aggregate((a, x) => string.Format(CultureInfo.InvariantCulture, "{0}|{1}", a, x));
-            return filter;
         }
     }
 

@@ -50,7 +50,6 @@ public class ScoreAndAccession : IComparable<ScoreAndAccession>
             return comparison;
         }
 
-        var accessionComparison = StringComparer.CurrentCultureIgnoreCase.Compare(accession, other.accession);
-        return accessionComparison;
+        return StringComparer.CurrentCultureIgnoreCase.Compare(accession, other.accession);
     }
 }

@@ -19,13 +19,12 @@ public static class WindowExtensions
     {
         // turns off the icon in the upper left... no title bar
 
-        var wih = new WindowInteropHelper(window);
-        var handle = wih.Handle;
-        const int gwlExstyle = -20;
-        const int wsExDlgmodalframe = 0x0001;
+        var handle = new WindowInteropHelper(window).Handle;
+        const int gwlExStyle = -20;
+        const int wsExDlgModalFrame = 0x0001;
 
-        var exStyle = GetWindowLong(handle, gwlExstyle);
-        SetWindowLong(handle, gwlExstyle, exStyle | wsExDlgmodalframe);
+        var exStyle = GetWindowLong(handle, gwlExStyle);
+        SetWindowLong(handle, gwlExStyle, exStyle | wsExDlgModalFrame);
     }
 
     public static void HideMinimizeAndMaximizeButtons(this Window window)
@@ -41,25 +40,23 @@ public static class WindowExtensions
     private static void TurnOffTitleBarSizingButtons(Window window, bool minimizeOnly)
     {
         // turns off min/max/restore buttons on the upper right
-        var wih = new WindowInteropHelper(window);
-        var handle = wih.Handle;
-        const int gwl_style = -16;
-        const int ws_minimizebox = 0x00020000;
-        const int ws_maximizebox = 0x00010000;
+        var handle = new WindowInteropHelper(window).Handle;
+        const int gwlStyle = -16;
+        const int wsMinimizeBox = 0x00020000;
+        const int wsMaximizeBox = 0x00010000;
 
         // Get the window style we need to use.
-        var intPtr = GetWindowLong(handle, gwl_style);
-        var style = intPtr;
+        var style = GetWindowLong(handle, gwlStyle);
 
         // Turn off the sizing boxes ( Min Max, Restore )
-        style = style & ~ws_minimizebox;
+        style = style & ~wsMinimizeBox;
 
         if (!minimizeOnly)
         {
-            style = style & ~ws_maximizebox;
+            style = style & ~wsMaximizeBox;
         }
 
         // Apply the new style to the window
-        SetWindowLong(handle, gwl_style, (int)style);
+        SetWindowLong(handle, gwlStyle, style);
     }
 }

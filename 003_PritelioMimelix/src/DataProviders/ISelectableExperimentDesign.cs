@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Pritelio.Mimelix.DataProviders
 {
-    // One experiement may have many ExperimentDesigns. Only one is actually in use for that experiment.
+    // One experiment may have many ExperimentDesigns. Only one is actually in use for that experiment.
     // The experiment is also capable of having one or more ITaggable classes for some, though not necessarily all designs
     // Each sample may be asigned a least one condition without loss of generality
     // This interface should only be consumed by classes that

@@ -46,8 +46,7 @@ namespace Pritelio.SameSpots.Launcher
                 return null;
 
             var factory = DependencyInjector.Container.Resolve<IHornetExperimentFactory>();
-            var experiement = factory.CreateInstance(dialog.ViewModel.ExperimentName, ExperimentSetupType.QualityControl);
-            return experiement;
+            return factory.CreateInstance(dialog.ViewModel.ExperimentName, ExperimentSetupType.QualityControl);
         }
 
         protected override void AboutToOpenExperiment()
@@ -104,8 +103,7 @@ namespace Pritelio.SameSpots.Launcher
 
         public override IFileInfo CreateSpotCheckGoldStandard(IRecentExperiment experiment)
         {
-            var spotCheckGoldStandardCreator = new SpotCheckGoldStandardCreator(experiment);
-            return spotCheckGoldStandardCreator.Create();
+            return new SpotCheckGoldStandardCreator(experiment).Create();
         }
     }
 }

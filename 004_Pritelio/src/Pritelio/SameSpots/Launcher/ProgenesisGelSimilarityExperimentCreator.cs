@@ -66,7 +66,7 @@ namespace Pritelio.SameSpots.Launcher
         private ProgenesisGelSimilarityExperiment LoadReferenceExperiment(IFileInfo experiment, IProgress progress)
         {
             var reader = _experimentManager.GetExperimentArchiveReader(experiment);
-            if (!IsSpotCheckReferenceExperiemnt(reader))
+            if (!IsSpotCheckReferenceExperiment(reader))
             {
                 throw new SpotCheckReferenceExperimentLoadException("This file is not a valid SpotCheck gold standard");
             }
@@ -83,7 +83,7 @@ namespace Pritelio.SameSpots.Launcher
             };
         }
 
-        private static bool IsSpotCheckReferenceExperiemnt(IExperimentArchiveReader reader)
+        private static bool IsSpotCheckReferenceExperiment(IExperimentArchiveReader reader)
         {
             return reader.AdditionalDetails != null && reader.AdditionalDetails.Descendants().Any(e => e.Name == "SpotCheck");
         }

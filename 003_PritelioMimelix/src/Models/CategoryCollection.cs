@@ -168,12 +168,10 @@ namespace Pritelio.Mimelix.Models
             {
                 // Each read builds a new snapshot holding the custom categories sorted by
                 // CompareCustomCategories, with the collection's image style.
-                var result = new CustomCategoryCollection(CustomCategoryImageStyle)
+                return new CustomCategoryCollection(CustomCategoryImageStyle)
                 {
                     GetCustomCategories()
                 };
-
-                return result;
             }
         }
 

@@ -184,9 +184,8 @@ namespace Pritelio.Mimelix.Models
         private Dictionary<string, Dictionary<object, IEnumerable<ISampleWithMetaData>>> Regroup(
             IEnumerable<SampleValue> cells)
         {
-            var lookup = cells.ToList().GroupBy(c => c.Column).ToDictionary(v => v.Key,
+            return cells.ToList().GroupBy(c => c.Column).ToDictionary(v => v.Key,
                 v => v.Where(x => x.Value != null).GroupBy(x => x.Value).ToDictionary(g => g.Key, g => g.Select(a => a.Sample).ToList().AsEnumerable()));
-            return lookup;
         }
 
         private struct SampleValue

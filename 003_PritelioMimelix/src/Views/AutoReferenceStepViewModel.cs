@@ -118,7 +118,7 @@ namespace Pritelio.Mimelix.Views
             set {
                 // Finishing turns Running off first, so Running's change is raised before
                 // Succeeded's.
-                StopIfFinshed(value);
+                StopIfFinished(value);
                 this.RaiseAndSetIfChanged(me => me.Succeeded, ref succeeded, value);
             }
         }
@@ -128,7 +128,7 @@ namespace Pritelio.Mimelix.Views
                 return failed;
             }
             set {
-                StopIfFinshed(value);
+                StopIfFinished(value);
                 this.RaiseAndSetIfChanged(me => me.Failed, ref failed, value);
             }
         }
@@ -145,7 +145,7 @@ namespace Pritelio.Mimelix.Views
             GC.SuppressFinalize(this);
         }
 
-        void StopIfFinshed(bool finished)
+        void StopIfFinished(bool finished)
         {
             if (finished)
                 Running = false;

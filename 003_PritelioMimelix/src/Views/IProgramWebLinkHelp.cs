@@ -17,7 +17,7 @@ namespace Pritelio.Mimelix.Views
         void ShowRemoveRunImportedWithWarningsDecisionHelp();
         void ShowWhy64BitIsImportantHelp();
         void ShowGasPhaseFractionationHelp();
-        void ShowAddOnHelp(AddOnType addOnType, string addOnVerson, string addOnIdentifier);
+        void ShowAddOnHelp(AddOnType addOnType, string addOnVersion, string addOnIdentifier);
         void ShowMoreAboutProductImprovmentProgram();
     }
 }

@@ -26,7 +26,7 @@ namespace Pritelio.Mimelix.Views
                 .Select(page => Observable2.FromPropertyChangedPattern(page, p => p.CanMoveToNextPage).StartWith(page.CanMoveToNextPage)).Switch();
             cancel = new ReactiveCommand(null);
 
-            var canFinishChanges = lastPage.CombineLatest(canMoveToNextPage, (last, canFinsih) => last && canFinsih);
+            var canFinishChanges = lastPage.CombineLatest(canMoveToNextPage, (last, canFinish) => last && canFinish);
 
             finish = new ReactiveCommand(canFinishChanges);
             moveToNext = new ReactiveCommand(canMoveToNextPage);

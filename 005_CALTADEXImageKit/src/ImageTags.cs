@@ -6,7 +6,7 @@ namespace CALTADEX.ImageKit
     /// <summary>
     /// Unlike the ReadOnlyImageTags class, ImageTag lets you add tags to the image.
     /// Because in many cases the ImageTags collection is empty, some memory is saved by
-    /// allocating the dictinoary only when needed.
+    /// allocating the dictionary only when needed.
     /// </summary>
     public class ImageTags : ReadOnlyImageTags
     {

@@ -171,57 +171,57 @@ namespace CALTADEX.ImageKit.Internal
         private void CalculateCurve(ref double pdFinalErr)
         {
             m_sFitStatus.bFitIsValid = false;
-            double[] ptr;
+            double[] pdInitialParams;
             if ((m_usFitType == LabScanCalibration.FitType.CFIT_MULTI_GAUSSIAN) ||
                 (m_usFitType == LabScanCalibration.FitType.CFIT_MULTI_CAUCHY))
             {
-                ptr = new double[m_ParamList.Count];
+                pdInitialParams = new double[m_ParamList.Count];
             }
             else
             {
-                ptr = new double[3];
+                pdInitialParams = new double[3];
             }
-            double num;
-            double num2;
+            double dYscale;
+            double dXscale;
             var zeroOutputs = m_pcptPoints.Take(m_wPtCount).Select(point => FLOATS_EQUAL(point.GetOutput(), 0.0)).ToArray();
             switch (m_usFitType)
             {
                 default:
                     return;
                 case LabScanCalibration.FitType.CFIT_MIN:
-                    ptr[1] = -Math.Log(Math.Abs(m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput())) /
+                    pdInitialParams[1] = -Math.Log(Math.Abs(m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput())) /
                         (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[0].GetInput());
-                    ptr[0] = 500.0;
-                    ptr[2] = 20.0;
-                    SetFunctionParameters(ptr, 3);
+                    pdInitialParams[0] = 500.0;
+                    pdInitialParams[2] = 20.0;
+                    SetFunctionParameters(pdInitialParams, 3);
                     break;
                 case LabScanCalibration.FitType.CFIT_QUADRATIC:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGQUAD:
-                    ptr[0] = 0.25;
-                    ptr[1] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[m_wPtCount - 2].GetOutput()) /
+                    pdInitialParams[0] = 0.25;
+                    pdInitialParams[1] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[m_wPtCount - 2].GetOutput()) /
                         (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[m_wPtCount - 2].GetInput()) / 10.0;
-                    ptr[2] = m_pcptPoints[m_wPtCount - 2].GetOutput();
-                    SetFunctionParameters(ptr, 3);
+                    pdInitialParams[2] = m_pcptPoints[m_wPtCount - 2].GetOutput();
+                    SetFunctionParameters(pdInitialParams, 3);
                     break;
                 case LabScanCalibration.FitType.CFIT_QUADRATIC_ZERO:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGQUAD_ZERO:
-                    ptr[0] = 0.25;
-                    ptr[1] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[m_wPtCount - 2].GetOutput()) /
+                    pdInitialParams[0] = 0.25;
+                    pdInitialParams[1] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[m_wPtCount - 2].GetOutput()) /
                         (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[m_wPtCount - 2].GetInput()) / 10.0;
-                    SetFunctionParameters(ptr, 2);
+                    SetFunctionParameters(pdInitialParams, 2);
                     break;
                 case LabScanCalibration.FitType.CFIT_LINEAR:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGLIN:
-                    ptr[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
+                    pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
                         (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[0].GetInput());
-                    ptr[1] = m_pcptPoints[0].GetOutput();
-                    SetFunctionParameters(ptr, 2);
+                    pdInitialParams[1] = m_pcptPoints[0].GetOutput();
+                    SetFunctionParameters(pdInitialParams, 2);
                     break;
                 case LabScanCalibration.FitType.CFIT_LINEAR_ZERO:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGLIN_ZERO:
-                    ptr[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
+                    pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
                         (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[0].GetInput());
-                    SetFunctionParameters(ptr, 1);
+                    SetFunctionParameters(pdInitialParams, 1);
                     break;
                 case LabScanCalibration.FitType.CFIT_LINEARLOG:
                     {
@@ -238,10 +238,10 @@ namespace CALTADEX.ImageKit.Internal
                             }
                             m_pcptPoints[i].SetOutput(output);
                         }
-                        ptr[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
+                        pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
                             (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[0].GetInput());
-                        ptr[1] = m_pcptPoints[0].GetOutput();
-                        SetFunctionParameters(ptr, 2);
+                        pdInitialParams[1] = m_pcptPoints[0].GetOutput();
+                        SetFunctionParameters(pdInitialParams, 2);
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_LINEARLOG_ZERO:
@@ -259,9 +259,9 @@ namespace CALTADEX.ImageKit.Internal
                             }
                             m_pcptPoints[i].SetOutput(output);
                         }
-                        ptr[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
+                        pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
                             (m_pcptPoints[m_wPtCount - 1].GetInput() - m_pcptPoints[0].GetInput());
-                        SetFunctionParameters(ptr, 1);
+                        SetFunctionParameters(pdInitialParams, 1);
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_MICHAELIS:
@@ -275,22 +275,22 @@ namespace CALTADEX.ImageKit.Internal
                         {
                             d = (m_pcptPoints[0].GetOutput() - m_pcptPoints[1].GetOutput()) / Math.Log(Math.Abs(m_pcptPoints[0].GetInput() - m_pcptPoints[1].GetInput()));
                         }
-                        ptr[0] = d;
-                        ptr[1] = 100.0 * (m_pcptPoints[1].GetInput() - m_pcptPoints[0].GetInput()) / (m_pcptPoints[1].GetOutput() - m_pcptPoints[0].GetOutput());
-                        ptr[2] = Math.Max(m_pcptPoints[0].GetOutput(), m_pcptPoints[m_wPtCount - 1].GetOutput());
-                        SetFunctionParameters(ptr, 3);
+                        pdInitialParams[0] = d;
+                        pdInitialParams[1] = 100.0 * (m_pcptPoints[1].GetInput() - m_pcptPoints[0].GetInput()) / (m_pcptPoints[1].GetOutput() - m_pcptPoints[0].GetOutput());
+                        pdInitialParams[2] = Math.Max(m_pcptPoints[0].GetOutput(), m_pcptPoints[m_wPtCount - 1].GetOutput());
+                        SetFunctionParameters(pdInitialParams, 3);
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_GAUSSIAN:
                     {
-                        ptr[0] = m_pcptPoints[(m_wPtCount - 1) / 2].GetOutput();
-                        ptr[1] = (m_wPtCount - 1) / 2;
+                        pdInitialParams[0] = m_pcptPoints[(m_wPtCount - 1) / 2].GetOutput();
+                        pdInitialParams[1] = (m_wPtCount - 1) / 2;
                         var sidePoint = Math.Max(0, (m_wPtCount - 1) / 2 - 5);
-                        var num4 = Math.Log(ptr[0] / m_pcptPoints[sidePoint].GetOutput());
-                        var num5 = Math.Sqrt(num4);
-                        ptr[2] = Math.Abs((sidePoint
-                                           - ptr[1]) / num5);
-                        SetFunctionParameters(ptr, 3);
+                        var dLogPeakRatio = Math.Log(pdInitialParams[0] / m_pcptPoints[sidePoint].GetOutput());
+                        var dRootLogPeakRatio = Math.Sqrt(dLogPeakRatio);
+                        pdInitialParams[2] = Math.Abs((sidePoint
+                                           - pdInitialParams[1]) / dRootLogPeakRatio);
+                        SetFunctionParameters(pdInitialParams, 3);
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_MULTI_GAUSSIAN:
@@ -298,9 +298,9 @@ namespace CALTADEX.ImageKit.Internal
                     {
                         for (var i = 0; i < m_ParamList.Count; i++)
                         {
-                            ptr[i] = m_ParamList[i];
+                            pdInitialParams[i] = m_ParamList[i];
                         }
-                        SetFunctionParameters(ptr, m_ParamList.Count);
+                        SetFunctionParameters(pdInitialParams, m_ParamList.Count);
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_CUBICSPLINE:
@@ -311,55 +311,54 @@ namespace CALTADEX.ImageKit.Internal
             }
             SetLowerParameters(-100000.0);
             SetUpperParameters(100000.0);
-            var fitType = m_usFitType;
-            if ((fitType == LabScanCalibration.FitType.CFIT_MICHAELIS) ||
-                (fitType == LabScanCalibration.FitType.CFIT_GAUSSIAN) ||
-                (fitType == LabScanCalibration.FitType.CFIT_MULTI_GAUSSIAN) ||
-                (fitType == LabScanCalibration.FitType.CFIT_MULTI_CAUCHY))
+            if ((m_usFitType == LabScanCalibration.FitType.CFIT_MICHAELIS) ||
+                (m_usFitType == LabScanCalibration.FitType.CFIT_GAUSSIAN) ||
+                (m_usFitType == LabScanCalibration.FitType.CFIT_MULTI_GAUSSIAN) ||
+                (m_usFitType == LabScanCalibration.FitType.CFIT_MULTI_CAUCHY))
             {
-                num2 = 1.0;
-                num = 1.0;
+                dXscale = 1.0;
+                dYscale = 1.0;
             }
             else
             {
                 if (Math.Abs(m_pcptPoints[m_wPtCount - 1].GetInput()) > Math.Abs(m_pcptPoints[0].GetInput()))
                 {
-                    num2 = 100.0 / m_pcptPoints[m_wPtCount - 1].GetInput();
+                    dXscale = 100.0 / m_pcptPoints[m_wPtCount - 1].GetInput();
                 }
                 else if (m_pcptPoints[0].GetInput() > 0.0)
                 {
-                    num2 = 100.0 / m_pcptPoints[0].GetInput();
+                    dXscale = 100.0 / m_pcptPoints[0].GetInput();
                 }
                 else
                 {
-                    num2 = 1.0;
+                    dXscale = 1.0;
                 }
                 if (Math.Abs(m_pcptPoints[0].GetOutput()) > Math.Abs(m_pcptPoints[m_wPtCount - 1].GetOutput()))
                 {
-                    num = 100.0 / m_pcptPoints[0].GetOutput();
+                    dYscale = 100.0 / m_pcptPoints[0].GetOutput();
                 }
                 else if (m_pcptPoints[m_wPtCount - 1].GetOutput() > 0.0)
                 {
-                    num = 100.0 / m_pcptPoints[m_wPtCount - 1].GetOutput();
+                    dYscale = 100.0 / m_pcptPoints[m_wPtCount - 1].GetOutput();
                 }
                 else
                 {
-                    num = 1.0;
+                    dYscale = 1.0;
                 }
                 for (var i = 0; i < m_wPtCount; i++)
                 {
-                    m_pcptPoints[i].ScaleInput(num2);
-                    m_pcptPoints[i].ScaleOutput(num);
+                    m_pcptPoints[i].ScaleInput(dXscale);
+                    m_pcptPoints[i].ScaleOutput(dYscale);
                 }
             }
             m_sFitStatus.bFitIsValid = Search();
-            FinalOutput(num2, num, ref pdFinalErr);
-            num2 = 1.0 / num2;
-            num = 1.0 / num;
+            FinalOutput(dXscale, dYscale, ref pdFinalErr);
+            dXscale = 1.0 / dXscale;
+            dYscale = 1.0 / dYscale;
             for (var i = 0; i < m_wPtCount; i++)
             {
-                m_pcptPoints[i].ScaleInput(num2);
-                m_pcptPoints[i].ScaleOutput(num);
+                m_pcptPoints[i].ScaleInput(dXscale);
+                m_pcptPoints[i].ScaleOutput(dYscale);
             }
             if ((m_usFitType == LabScanCalibration.FitType.CFIT_LINEARLOG) ||
                 (m_usFitType == LabScanCalibration.FitType.CFIT_LINEARLOG_ZERO))
@@ -374,34 +373,34 @@ namespace CALTADEX.ImageKit.Internal
 
         private void FinalOutput(double dXscale, double dYscale, ref double pdFinalErr)
         {
-            var ptr = new double[m_wPtCount];
-            var ptr2 = new double[m_wPtCount];
+            var pdPredicted = new double[m_wPtCount];
+            var pdResiduals = new double[m_wPtCount];
             for (var i = 0; i < m_wPtCount; i++)
             {
-                ptr[i] = Predict(i, m_pdOptimalParams);
-                ptr2[i] = ptr[i] - m_pcptPoints[i].GetOutput();
+                pdPredicted[i] = Predict(i, m_pdOptimalParams);
+                pdResiduals[i] = pdPredicted[i] - m_pcptPoints[i].GetOutput();
             }
-            var num = 0.0;
-            var num2 = 0.0;
-            var d = 0.0;
-            var num3 = 0.0;
+            var dResidualSquareSum = 0.0;
+            var dTotalSquareSum = 0.0;
+            var dPrediction = 0.0;
+            var dMeanOutput = 0.0;
             for (var i = 0; i < m_wPtCount; i++)
-                num3 += m_pcptPoints[i].GetOutput();
-            num3 /= m_wPtCount;
+                dMeanOutput += m_pcptPoints[i].GetOutput();
+            dMeanOutput /= m_wPtCount;
 
             for (var i = 0; i < m_wPtCount; i++)
             {
-                d = Predict(i, m_pdOptimalParams);
-                num += Math.Pow(m_pcptPoints[i].GetOutput() - d, 2.0);
-                num2 += Math.Pow(m_pcptPoints[i].GetOutput() - num3, 2.0);
+                dPrediction = Predict(i, m_pdOptimalParams);
+                dResidualSquareSum += Math.Pow(m_pcptPoints[i].GetOutput() - dPrediction, 2.0);
+                dTotalSquareSum += Math.Pow(m_pcptPoints[i].GetOutput() - dMeanOutput, 2.0);
             }
-            if (FLOATS_EQUAL(num2, 0.0))
+            if (FLOATS_EQUAL(dTotalSquareSum, 0.0))
             {
                 pdFinalErr = 1.0;
             }
             else
             {
-                pdFinalErr = 1.0 - (num / num2);
+                pdFinalErr = 1.0 - (dResidualSquareSum / dTotalSquareSum);
             }
             switch (m_usFitType)
             {
@@ -441,10 +440,10 @@ namespace CALTADEX.ImageKit.Internal
 
         private bool Search()
         {
-            bool flag;
-            bool flag3;
-            var num = 0;
-            var num2 = INCREMENT;
+            bool bImproved;
+            bool bExplored;
+            var iIterations = 0;
+            var dDampFactor = INCREMENT;
             if (m_iNofParams == 0)
             {
                 return false;
@@ -457,47 +456,47 @@ namespace CALTADEX.ImageKit.Internal
             var dScale = new double[m_iNofParams];
             for (var i = 0; i < m_iNofParams; i++)
                 dCurrentParams[i] = m_pdFitParams[i];
-            var num3 = CalcSquareSum(dCurrentParams);
-            var dSquare = num3;
+            var dCurrentSquare = CalcSquareSum(dCurrentParams);
+            var dSquare = dCurrentSquare;
             do
             {
-                flag = false;
-                flag3 = Explore(dCurrentParams, dScale, dEig, pdBuf);
-                num++;
-                if (flag3)
+                bImproved = false;
+                bExplored = Explore(dCurrentParams, dScale, dEig, pdBuf);
+                iIterations++;
+                if (bExplored)
                 {
-                    for (; (num2 <= MAX_DAMPING) && !flag; num2 *= 10.0)
+                    for (; (dDampFactor <= MAX_DAMPING) && !bImproved; dDampFactor *= 10.0)
                     {
-                        Find(dCurrentParams, pdNewParams, num2, dScale, dEig, pdBuf);
+                        Find(dCurrentParams, pdNewParams, dDampFactor, dScale, dEig, pdBuf);
                         if (!Inside(pdNewParams)) continue;
 
-                        var num5 = CalcSquareSum(pdNewParams);
-                        if (num5 >= num3) continue;
+                        var dNewSquare = CalcSquareSum(pdNewParams);
+                        if (dNewSquare >= dCurrentSquare) continue;
 
                         FakeMemCopy(dPrevParams, dCurrentParams, m_iNofParams);
                         FakeMemCopy(dCurrentParams, pdNewParams, m_iNofParams);
-                        dSquare = num3;
-                        num3 = num5;
-                        num2 /= 100.0;
-                        flag = true;
+                        dSquare = dCurrentSquare;
+                        dCurrentSquare = dNewSquare;
+                        dDampFactor /= 100.0;
+                        bImproved = true;
                     }
                 }
-            } while (((num < MAX_ITERATIONS) && flag) && Significant(dSquare, num3));
-            if (flag)
+            } while (((iIterations < MAX_ITERATIONS) && bImproved) && Significant(dSquare, dCurrentSquare));
+            if (bImproved)
             {
-                flag3 = Explore(dCurrentParams, dScale, dEig, pdBuf);
+                bExplored = Explore(dCurrentParams, dScale, dEig, pdBuf);
             }
-            if (flag3)
+            if (bExplored)
             {
-                Find(dCurrentParams, pdNewParams, num2, dScale, dEig, pdBuf);
-                Significant(num3, num3);
+                Find(dCurrentParams, pdNewParams, dDampFactor, dScale, dEig, pdBuf);
+                Significant(dCurrentSquare, dCurrentSquare);
             }
             FakeMemCopy(m_pdOptimalParams, dCurrentParams, m_iNofParams);
-            if (num3 < INCREMENT)
+            if (dCurrentSquare < INCREMENT)
             {
                 return true;
             }
-            return flag;
+            return bImproved;
         }
 
         private bool Significant(double dSquare1, double dSquare2)
@@ -532,55 +531,55 @@ namespace CALTADEX.ImageKit.Internal
         private void Find(double[] pdCurrentParams, double[] pdNewParams, double dDampFactor, double[] pdDScale,
             double[] pdEig, double[] pdGrad)
         {
-            double num;
-            var ptrArray = new double[m_iNofParams][];
+            double dSum;
+            var ppdDampedInverse = new double[m_iNofParams][];
             for (var i = 0; i < m_iNofParams; i++)
             {
-                ptrArray[i] = new double[m_iNofParams];
+                ppdDampedInverse[i] = new double[m_iNofParams];
             }
             for (var i = 0; i < m_iNofParams; i++)
             {
                 for (var j = 0; j < m_iNofParams; j++)
                 {
-                    num = 0.0;
+                    dSum = 0.0;
                     for (var k = 0; k < m_iNofParams; k++)
                     {
                         if ((dDampFactor > 0.0) || (FLOATS_EQUAL(dDampFactor, 0.0) && (pdEig[k] > 1E-6)))
                         {
-                            num += (((m_ppdBas[i * m_iNofParams + k] * m_ppdBas[j * m_iNofParams + k])
+                            dSum += (((m_ppdBas[i * m_iNofParams + k] * m_ppdBas[j * m_iNofParams + k])
                                      / pdDScale[i]) / pdDScale[j]) / (pdEig[k] + dDampFactor);
                         }
                     }
-                    ptrArray[i][j] = ptrArray[j][i] = num;
+                    ppdDampedInverse[i][j] = ppdDampedInverse[j][i] = dSum;
                 }
             }
             for (var i = 0; i < m_iNofParams; i++)
             {
-                num = 0.0;
+                dSum = 0.0;
                 for (var j = 0; j < m_iNofParams; j++)
                 {
-                    num -= ptrArray[i][j] * pdGrad[j];
+                    dSum -= ppdDampedInverse[i][j] * pdGrad[j];
                 }
-                pdNewParams[i] = pdCurrentParams[i] + num;
+                pdNewParams[i] = pdCurrentParams[i] + dSum;
             }
         }
 
         private bool Explore(double[] pdCurrentParams, double[] pdDScale, double[] pdEig, double[] pdGrad)
         {
             var pdDx = new double[m_iNofParams];
-            var ptrArray = new double[m_iNofParams][];
-            var ptrArray2 = new double[m_iNofParams][];
-            var flag = true;
+            var ppdNormal = new double[m_iNofParams][];
+            var ppdScaledNormal = new double[m_iNofParams][];
+            var bScalesNonZero = true;
             for (var i = 0; i < m_iNofParams; i++)
             {
-                ptrArray[i] = new double[m_iNofParams];
-                ptrArray2[i] = new double[m_iNofParams];
+                ppdNormal[i] = new double[m_iNofParams];
+                ppdScaledNormal[i] = new double[m_iNofParams];
             }
             for (var i = 0; i < m_iNofParams; i++)
             {
                 for (var j = i; j < m_iNofParams; j++)
                 {
-                    ptrArray[i][j] = 0.0;
+                    ppdNormal[i][j] = 0.0;
                 }
                 pdGrad[i] = 0.0;
             }
@@ -591,123 +590,122 @@ namespace CALTADEX.ImageKit.Internal
                 {
                     for (var k = j; k < m_iNofParams; k++)
                     {
-                        ptrArray[j][k] += pdDx[j] * pdDx[k];
+                        ppdNormal[j][k] += pdDx[j] * pdDx[k];
                     }
                     pdGrad[j] += pdDx[j] * (Predict(i, pdCurrentParams) - m_pcptPoints[i].GetOutput());
                 }
             }
             for (var i = 0; i < m_iNofParams; i++)
             {
-                pdDScale[i] = Math.Sqrt(ptrArray[i][i]);
-                if (FLOATS_EQUAL(pdDScale[i], 0.0)) flag = false;
+                pdDScale[i] = Math.Sqrt(ppdNormal[i][i]);
+                if (FLOATS_EQUAL(pdDScale[i], 0.0)) bScalesNonZero = false;
                 for (var j = 0; j < i; j++)
                 {
-                    ptrArray[i][j] = ptrArray[j][i];
+                    ppdNormal[i][j] = ppdNormal[j][i];
                 }
             }
-            if (flag)
+            if (bScalesNonZero)
             {
                 for (var i = 0; i < m_iNofParams; i++)
                 {
                     for (var j = i; j < m_iNofParams; j++)
                     {
-                        ptrArray2[i][j] = ptrArray[i][j] / pdDScale[i] / pdDScale[j];
-                        ptrArray2[j][i] = ptrArray2[i][j];
+                        ppdScaledNormal[i][j] = ppdNormal[i][j] / pdDScale[i] / pdDScale[j];
+                        ppdScaledNormal[j][i] = ppdScaledNormal[i][j];
                     }
                 }
                 for (var i = 0; i < m_iNofParams; i++)
                 {
                     for (var j = 0; j < m_iNofParams; j++)
                     {
-                        m_ppdBas[i * m_iNofParams + j] = ptrArray2[i][j];
+                        m_ppdBas[i * m_iNofParams + j] = ppdScaledNormal[i][j];
                     }
                 }
                 Decompose(pdEig);
             }
 
-            return flag;
+            return bScalesNonZero;
         }
 
         private void Decompose(double[] pdEig)
         {
-            double num2, num3, num4, num5, num6, num7, num8, num15;
-            var num = 0;
-            var num9 = m_iNofParams * (m_iNofParams - 1) / 2;
-            var num10 = num9;
+            double dCos, dColJ, dColI, dNormJ, dNormI, dDot, dRatio, dCosAngle;
+            var iSweeps = 0;
+            var iPairCount = m_iNofParams * (m_iNofParams - 1) / 2;
+            var iPairsLeft = iPairCount;
             do
             {
-                num++;
+                iSweeps++;
                 for (var i = 0; i < (m_iNofParams - 1); i++)
                 {
                     for (var j = i + 1; j < m_iNofParams; j++)
                     {
-                        var num11 = 0.0;
-                        num5 = num11;
-                        num6 = num11;
-                        num7 = num11;
+                        dNormJ = 0.0;
+                        dNormI = 0.0;
+                        dDot = 0.0;
                         for (var k = 0; k < m_iNofParams; k++)
                         {
-                            num4 = m_ppdBas[k * m_iNofParams + i];
-                            num3 = m_ppdBas[k * m_iNofParams + j];
-                            num7 += num4 * num3;
-                            num6 += num4 * num4;
-                            num5 += num3 * num3;
+                            dColI = m_ppdBas[k * m_iNofParams + i];
+                            dColJ = m_ppdBas[k * m_iNofParams + j];
+                            dDot += dColI * dColJ;
+                            dNormI += dColI * dColI;
+                            dNormJ += dColJ * dColJ;
                         }
-                        var num12 = Math.Sqrt(num6 * num5);
-                        if (num12 > 0.0)
+                        var dTemp = Math.Sqrt(dNormI * dNormJ);
+                        if (dTemp > 0.0)
                         {
-                            num15 = Math.Abs(num7 / num12);
+                            dCosAngle = Math.Abs(dDot / dTemp);
                         }
                         else
                         {
-                            num15 = 0.0;
+                            dCosAngle = 0.0;
                         }
-                        var num13 = num7 + num7;
-                        var num14 = num6 - num5;
-                        if ((num15 > m_dEpsAngle) || (num14 < 0.0))
+                        var dTwiceDot = dDot + dDot;
+                        var dNormDiff = dNormI - dNormJ;
+                        if ((dCosAngle > m_dEpsAngle) || (dNormDiff < 0.0))
                         {
-                            double num16;
-                            if (Math.Abs(num14) >= Math.Abs(num13))
+                            double dSin;
+                            if (Math.Abs(dNormDiff) >= Math.Abs(dTwiceDot))
                             {
-                                num8 = Math.Abs(num13 / num14);
-                                num2 = 1.0 / Math.Sqrt(1.0 + (num8 * num8));
-                                num16 = num8 * num2;
+                                dRatio = Math.Abs(dTwiceDot / dNormDiff);
+                                dCos = 1.0 / Math.Sqrt(1.0 + (dRatio * dRatio));
+                                dSin = dRatio * dCos;
                             }
                             else
                             {
-                                num8 = Math.Abs(num14 / num13);
-                                num16 = 1.0 / Math.Sqrt(1.0 + (num8 * num8));
-                                num2 = num16 * num8;
+                                dRatio = Math.Abs(dNormDiff / dTwiceDot);
+                                dSin = 1.0 / Math.Sqrt(1.0 + (dRatio * dRatio));
+                                dCos = dSin * dRatio;
                             }
-                            num2 = Math.Sqrt((1.0 + num2) / 2.0);
-                            num16 /= 2.0 * num2;
-                            if (num14 < 0.0)
+                            dCos = Math.Sqrt((1.0 + dCos) / 2.0);
+                            dSin /= 2.0 * dCos;
+                            if (dNormDiff < 0.0)
                             {
-                                num12 = num2;
-                                num2 = num16;
-                                num16 = num12;
+                                dTemp = dCos;
+                                dCos = dSin;
+                                dSin = dTemp;
                             }
-                            if (num13 < 0.0)
+                            if (dTwiceDot < 0.0)
                             {
-                                num16 = -num16;
+                                dSin = -dSin;
                             }
                             for (var l = 0; l < m_iNofParams; l++)
                             {
-                                num12 = m_ppdBas[l * m_iNofParams + i];
-                                m_ppdBas[l * m_iNofParams + i] = (m_ppdBas[l * m_iNofParams + j] * num16)
-                                                                 + (num12 * num2);
-                                m_ppdBas[l * m_iNofParams + j] = (m_ppdBas[l * m_iNofParams + j] * num2)
-                                                                 - (num12 * num16);
+                                dTemp = m_ppdBas[l * m_iNofParams + i];
+                                m_ppdBas[l * m_iNofParams + i] = (m_ppdBas[l * m_iNofParams + j] * dSin)
+                                                                 + (dTemp * dCos);
+                                m_ppdBas[l * m_iNofParams + j] = (m_ppdBas[l * m_iNofParams + j] * dCos)
+                                                                 - (dTemp * dSin);
                             }
-                            num10 = num9;
+                            iPairsLeft = iPairCount;
                         }
                         else
                         {
-                            num10--;
+                            iPairsLeft--;
                         }
                     }
                 }
-            } while ((num10 > 0L) && (num < ITBOUND));
+            } while ((iPairsLeft > 0L) && (iSweeps < ITBOUND));
             for (var i = 0; i < m_iNofParams; i++)
             {
                 pdEig[i] = 0.0;
@@ -730,37 +728,37 @@ namespace CALTADEX.ImageKit.Internal
 
         private void Derivative(int iPos, double[] pdCurrentParams, double[] pdDiff)
         {
-            var pdPar = new double[m_iNofParams];
-            var pdMpar = new double[m_iNofParams];
-            FakeMemCopy(pdPar, pdCurrentParams, m_iNofParams);
-            FakeMemCopy(pdMpar, pdCurrentParams, m_iNofParams);
-            double num;
-            double num2;
+            var pdPlusPar = new double[m_iNofParams];
+            var pdMinusPar = new double[m_iNofParams];
+            FakeMemCopy(pdPlusPar, pdCurrentParams, m_iNofParams);
+            FakeMemCopy(pdMinusPar, pdCurrentParams, m_iNofParams);
+            double dStep;
+            double dParam;
             for (var i = 0; i < m_iNofParams; i++)
             {
-                num2 = pdCurrentParams[i];
-                num = FLOATS_EQUAL(num2, 0.0) ? INCREMENT : (INCREMENT * num2);
-                pdPar[i] = num2 + num;
-                pdMpar[i] = num2 - num;
-                var num3 = Predict(iPos, pdPar);
-                var num4 = Predict(iPos, pdMpar);
-                pdDiff[i] = ((num3 - num4) / 2.0) / num;
-                pdPar[i] = pdMpar[i] = num2;
+                dParam = pdCurrentParams[i];
+                dStep = FLOATS_EQUAL(dParam, 0.0) ? INCREMENT : (INCREMENT * dParam);
+                pdPlusPar[i] = dParam + dStep;
+                pdMinusPar[i] = dParam - dStep;
+                var dPlus = Predict(iPos, pdPlusPar);
+                var dMinus = Predict(iPos, pdMinusPar);
+                pdDiff[i] = ((dPlus - dMinus) / 2.0) / dStep;
+                pdPlusPar[i] = pdMinusPar[i] = dParam;
             }
         }
 
         private double CalcSquareSum(double[] pdCurrentParams)
         {
-            double num;
-            var num2 = 0.0;
+            double dResidual;
+            var dSquareSum = 0.0;
             for (var i = 0; i < m_wPtCount; i++)
             {
-                num = Predict(i, pdCurrentParams) - m_pcptPoints[i].GetOutput();
-                if (FLOATS_EQUAL(num, 0.0)) continue;
+                dResidual = Predict(i, pdCurrentParams) - m_pcptPoints[i].GetOutput();
+                if (FLOATS_EQUAL(dResidual, 0.0)) continue;
 
-                num2 += num * num;
+                dSquareSum += dResidual * dResidual;
             }
-            return num2;
+            return dSquareSum;
         }
 
         private void SetUpperParameters(double dParamValue)
@@ -796,9 +794,8 @@ namespace CALTADEX.ImageKit.Internal
             }
             else
             {
-                double[] noParams = null;
                 m_pdOptimalParams = null;
-                m_pdFitParams = m_pdLowerParams = m_pdUpperParams = noParams;
+                m_pdFitParams = m_pdLowerParams = m_pdUpperParams = null;
                 return;
             }
             m_iNofParams = iNofParams;
@@ -810,32 +807,32 @@ namespace CALTADEX.ImageKit.Internal
             m_sFitStatus.bFitIsValid = false;
             var pdInput = new double[m_wPtCount];
             var pdOutput = new double[m_wPtCount];
-            int num;
-            double num2, num3, num5;
-            for (num = 0; num < m_wPtCount; num++)
+            int iPoint;
+            double dEdgeIntercept, dEdgeSlope, dSegmentSlope;
+            for (iPoint = 0; iPoint < m_wPtCount; iPoint++)
             {
-                pdInput[num] = m_pcptPoints[num].GetInput();
-                pdOutput[num] = m_pcptPoints[num].GetOutput();
+                pdInput[iPoint] = m_pcptPoints[iPoint].GetInput();
+                pdOutput[iPoint] = m_pcptPoints[iPoint].GetOutput();
             }
             int pos = 0;
-            long num4 = (long)pdInput[0];
-            while (num4 < pdInput[m_wPtCount - 1])
+            long curr = (long)pdInput[0];
+            while (curr < pdInput[m_wPtCount - 1])
             {
-                while (num4 > pdInput[pos + 1]) pos++;
-                num5 = (pdOutput[pos] - pdOutput[pos + 1]) / (pdInput[pos] - pdInput[pos + 1]);
-                pdLookup[num4] = ((num4 - pdInput[pos]) * num5) + pdOutput[pos];
+                while (curr > pdInput[pos + 1]) pos++;
+                dSegmentSlope = (pdOutput[pos] - pdOutput[pos + 1]) / (pdInput[pos] - pdInput[pos + 1]);
+                pdLookup[curr] = ((curr - pdInput[pos]) * dSegmentSlope) + pdOutput[pos];
                 pos = 0;
-                num4++;
+                curr++;
             }
-            num3 = (pdOutput[0] - pdOutput[1]) / (pdInput[0] - pdInput[1]);
-            num2 = pdOutput[0] - (num3 * pdInput[0]);
+            dEdgeSlope = (pdOutput[0] - pdOutput[1]) / (pdInput[0] - pdInput[1]);
+            dEdgeIntercept = pdOutput[0] - (dEdgeSlope * pdInput[0]);
             for (long i = 0L; i < pdInput[0]; i++)
-                pdLookup[i] = (i * num3) + num2;
-            num3 = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2])
+                pdLookup[i] = (i * dEdgeSlope) + dEdgeIntercept;
+            dEdgeSlope = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2])
                 / (pdInput[m_wPtCount - 1] - pdInput[m_wPtCount - 2]);
-            num2 = pdOutput[m_wPtCount - 1] - (num3 * pdInput[m_wPtCount - 1]);
+            dEdgeIntercept = pdOutput[m_wPtCount - 1] - (dEdgeSlope * pdInput[m_wPtCount - 1]);
             for (var i = (long)pdInput[m_wPtCount - 1]; i < sizeof_lookup; i++)
-                pdLookup[i] = (i * num3) + num2;
+                pdLookup[i] = (i * dEdgeSlope) + dEdgeIntercept;
             for (var i = 0L; i < sizeof_lookup; i++)
             {
                 if (pdLookup[i] < 0.0)
@@ -850,57 +847,57 @@ namespace CALTADEX.ImageKit.Internal
         {
             m_sFitStatus.bFitIsValid = false;
             var dInput = new double[m_wPtCount];
-            var ptr2 = new double[m_wPtCount];
-            var ptr3 = new double[m_wPtCount];
-            var ptr4 = new double[m_wPtCount];
-            var ptr5 = new double[m_wPtCount];
-            var ptr6 = new double[m_wPtCount];
+            var pdOutput = new double[m_wPtCount];
+            var pdDiag = new double[m_wPtCount];
+            var pdStep = new double[m_wPtCount];
+            var pdSecondDeriv = new double[m_wPtCount];
+            var pdRhs = new double[m_wPtCount];
             for (var i = 0; i < m_wPtCount; i++)
-                ptr3[i] = ptr4[i] = ptr5[i] = ptr6[i] = 0.0;
+                pdDiag[i] = pdStep[i] = pdSecondDeriv[i] = pdRhs[i] = 0.0;
             for (var i = 0; i < m_wPtCount; i++)
             {
                 dInput[i] = m_pcptPoints[i].GetInput();
-                ptr2[i] = m_pcptPoints[i].GetOutput();
+                pdOutput[i] = m_pcptPoints[i].GetOutput();
             }
             for (var i = 1; i < (m_wPtCount - 1); i++)
-                ptr3[i] = 2.0 * (dInput[i + 1] - dInput[i - 1]);
+                pdDiag[i] = 2.0 * (dInput[i + 1] - dInput[i - 1]);
             for (var i = 0; i < (m_wPtCount - 1); i++)
-                ptr4[i] = dInput[i + 1] - dInput[i];
+                pdStep[i] = dInput[i + 1] - dInput[i];
             for (var i = 1; i < (m_wPtCount - 1); i++)
-                ptr6[i] = 6.0 * (((ptr2[i + 1] - ptr2[i]) / ptr4[i])
-                                 - ((ptr2[i] - ptr2[i - 1]) / ptr4[i - 1]));
+                pdRhs[i] = 6.0 * (((pdOutput[i + 1] - pdOutput[i]) / pdStep[i])
+                                 - ((pdOutput[i] - pdOutput[i - 1]) / pdStep[i - 1]));
             for (var i = 1; i < (m_wPtCount - 2); i++)
             {
-                ptr6[(i + 1)] = ptr6[i + 1] - ((ptr6[i] * ptr4[i]) / ptr3[i]);
-                ptr3[(i + 1)] = ptr3[i + 1] - ((ptr4[i] * ptr4[i]) / ptr3[i]);
+                pdRhs[(i + 1)] = pdRhs[i + 1] - ((pdRhs[i] * pdStep[i]) / pdDiag[i]);
+                pdDiag[(i + 1)] = pdDiag[i + 1] - ((pdStep[i] * pdStep[i]) / pdDiag[i]);
             }
             for (var i = m_wPtCount - 2; i > 0; i--)
-                ptr5[i] = (ptr6[i] - (ptr4[i] * ptr5[i + 1])) / ptr3[i];
+                pdSecondDeriv[i] = (pdRhs[i] - (pdStep[i] * pdSecondDeriv[i + 1])) / pdDiag[i];
             int pos = 0;
             long curr = (long)dInput[0];
             while (curr < dInput[m_wPtCount - 1])
             {
                 while (curr > dInput[pos + 1]) pos++;
 
-                var num3 = (curr - dInput[pos]) / ptr4[pos];
-                num3 = (num3 * ptr2[pos + 1]) + ((1.0 - num3) * ptr2[pos])
-                       + (((ptr4[pos] * ptr4[pos]) * ((CubeMinusX(num3) * ptr5[pos + 1])
-                                                      + CubeMinusX(1.0 - num3) * ptr5[pos])) / 6.0);
-                m_pdSplineLookup[curr] = num3;
+                var dValue = (curr - dInput[pos]) / pdStep[pos];
+                dValue = (dValue * pdOutput[pos + 1]) + ((1.0 - dValue) * pdOutput[pos])
+                       + (((pdStep[pos] * pdStep[pos]) * ((CubeMinusX(dValue) * pdSecondDeriv[pos + 1])
+                                                      + CubeMinusX(1.0 - dValue) * pdSecondDeriv[pos])) / 6.0);
+                m_pdSplineLookup[curr] = dValue;
                 pos = 0;
                 curr++;
             }
-            var num4 = (ptr2[0] - ptr2[1]) / (dInput[0] - dInput[1]);
-            var num5 = ptr2[0] - (num4 * dInput[0]);
+            var dEdgeSlope = (pdOutput[0] - pdOutput[1]) / (dInput[0] - dInput[1]);
+            var dEdgeIntercept = pdOutput[0] - (dEdgeSlope * dInput[0]);
             for (long i = 0; i < dInput[0]; i++)
             {
-                m_pdSplineLookup[i] = (i * num4) + num5;
+                m_pdSplineLookup[i] = (i * dEdgeSlope) + dEdgeIntercept;
             }
-            num4 = (ptr2[m_wPtCount - 1] - ptr2[m_wPtCount - 2])
+            dEdgeSlope = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2])
                    / (dInput[m_wPtCount - 1] - dInput[m_wPtCount - 2]);
-            num5 = ptr2[m_wPtCount - 1] - (num4 * dInput[m_wPtCount - 1]);
+            dEdgeIntercept = pdOutput[m_wPtCount - 1] - (dEdgeSlope * dInput[m_wPtCount - 1]);
             for (var i = (long)dInput[m_wPtCount - 1]; i < sizeof_lookup; i++)
-                m_pdSplineLookup[i] = (i * num4) + num5;
+                m_pdSplineLookup[i] = (i * dEdgeSlope) + dEdgeIntercept;
             for (var i = 0L; i < sizeof_lookup; i++)
             {
                 if (m_pdSplineLookup[i] < 0.0)
@@ -998,73 +995,72 @@ namespace CALTADEX.ImageKit.Internal
 
         private double Predict(int wPos, double[] pdCurrentParams)
         {
-            double num = 0.0;
-            var num2 = m_pcptPoints[wPos].GetInput();
-            int num3 = 0;
+            double dPrediction = 0.0;
+            var dInput = m_pcptPoints[wPos].GetInput();
+            int iParam = 0;
             switch (m_usFitType)
             {
                 case LabScanCalibration.FitType.CFIT_MIN:
-                    num = (pdCurrentParams[0] * Math.Exp(num2 * pdCurrentParams[1])) + pdCurrentParams[2];
+                    dPrediction = (pdCurrentParams[0] * Math.Exp(dInput * pdCurrentParams[1])) + pdCurrentParams[2];
                     break;
                 case LabScanCalibration.FitType.CFIT_QUADRATIC:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGQUAD:
-                    num = ((num2 * num2) * pdCurrentParams[0]) + (num2 * pdCurrentParams[1]) + pdCurrentParams[2];
+                    dPrediction = ((dInput * dInput) * pdCurrentParams[0]) + (dInput * pdCurrentParams[1]) + pdCurrentParams[2];
                     break;
                 case LabScanCalibration.FitType.CFIT_QUADRATIC_ZERO:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGQUAD_ZERO:
-                    num = ((num2 * num2) * pdCurrentParams[0]) + (num2 * pdCurrentParams[1]);
+                    dPrediction = ((dInput * dInput) * pdCurrentParams[0]) + (dInput * pdCurrentParams[1]);
                     break;
                 case LabScanCalibration.FitType.CFIT_LINEAR:
                 case LabScanCalibration.FitType.CFIT_LINEARLOG:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGLIN:
-                    num = (num2 * pdCurrentParams[0]) + pdCurrentParams[1];
+                    dPrediction = (dInput * pdCurrentParams[0]) + pdCurrentParams[1];
                     break;
                 case LabScanCalibration.FitType.CFIT_LINEAR_ZERO:
                 case LabScanCalibration.FitType.CFIT_TRANS_LOGLIN_ZERO:
                 case LabScanCalibration.FitType.CFIT_LINEARLOG_ZERO:
-                    num = num2 * pdCurrentParams[0];
+                    dPrediction = dInput * pdCurrentParams[0];
                     break;
                 case LabScanCalibration.FitType.CFIT_MICHAELIS:
-                    num = ((pdCurrentParams[0] * num2) / (num2 + pdCurrentParams[1])) + pdCurrentParams[2];
+                    dPrediction = ((pdCurrentParams[0] * dInput) / (dInput + pdCurrentParams[1])) + pdCurrentParams[2];
                     break;
                 case LabScanCalibration.FitType.CFIT_GAUSSIAN:
-                    num = pdCurrentParams[0] * Math.Exp(-Math.Pow(num2 - pdCurrentParams[1], 2.0) / Math.Pow(pdCurrentParams[2], 2.0));
+                    dPrediction = pdCurrentParams[0] * Math.Exp(-Math.Pow(dInput - pdCurrentParams[1], 2.0) / Math.Pow(pdCurrentParams[2], 2.0));
                     break;
                 case LabScanCalibration.FitType.CFIT_MULTI_GAUSSIAN:
                     {
-                        num = 0.0;
-                        num3 = 0;
-                        while (num3 < m_iNofParams)
+                        dPrediction = 0.0;
+                        iParam = 0;
+                        while (iParam < m_iNofParams)
                         {
-                            var power = -Math.Pow(num2 - pdCurrentParams[num3 + 1], 2.0) / Math.Pow(pdCurrentParams[num3 + 2], 2.0);
-                            var num5 = 0.0;
+                            var power = -Math.Pow(dInput - pdCurrentParams[iParam + 1], 2.0) / Math.Pow(pdCurrentParams[iParam + 2], 2.0);
+                            var dExp = 0.0;
                             if (power > -300.0)
-                                num5 = Math.Exp(power);
-                            num += pdCurrentParams[num3] * num5;
-                            num3 += 3;
+                                dExp = Math.Exp(power);
+                            dPrediction += pdCurrentParams[iParam] * dExp;
+                            iParam += 3;
                         }
                         break;
                     }
                 case LabScanCalibration.FitType.CFIT_MULTI_CAUCHY:
                     {
-                        num = 0.0;
-                        num3 = 0;
-                        while (num3 < m_iNofParams)
+                        dPrediction = 0.0;
+                        iParam = 0;
+                        while (iParam < m_iNofParams)
                         {
-                            num += pdCurrentParams[num3] / (pdCurrentParams[num3 + 1] + Math.Pow((num2 - pdCurrentParams[num3 + 2]) / pdCurrentParams[num3 + 3], 2.0));
-                            num3 += 4;
+                            dPrediction += pdCurrentParams[iParam] / (pdCurrentParams[iParam + 1] + Math.Pow((dInput - pdCurrentParams[iParam + 2]) / pdCurrentParams[iParam + 3], 2.0));
+                            iParam += 4;
                         }
                         break;
                     }
             }
-            return num;
+            return dPrediction;
         }
 
         private bool Predict(ref double pdOutValue, double dInValue)
         {
-            var num = 0;
-            var usFitType = m_usFitType;
-            switch (usFitType)
+            var iParam = 0;
+            switch (m_usFitType)
             {
                 case LabScanCalibration.FitType.CFIT_MIN:
                     if (m_iNofParams < 3)
@@ -1153,8 +1149,8 @@ namespace CALTADEX.ImageKit.Internal
                     pdOutValue = 0.0;
                     for (var i = 0; i < m_ParamList.Count; i++)
                     {
-                        pdOutValue += m_pdOptimalParams[num] * Math.Exp(-Math.Pow(dInValue - m_pdOptimalParams[num + 1], 2.0) / Math.Pow(m_pdOptimalParams[num + 2], 2.0));
-                        num += 3;
+                        pdOutValue += m_pdOptimalParams[iParam] * Math.Exp(-Math.Pow(dInValue - m_pdOptimalParams[iParam + 1], 2.0) / Math.Pow(m_pdOptimalParams[iParam + 2], 2.0));
+                        iParam += 3;
                     }
                     break;
                 case LabScanCalibration.FitType.CFIT_MULTI_CAUCHY:
@@ -1165,9 +1161,9 @@ namespace CALTADEX.ImageKit.Internal
                     pdOutValue = 0.0;
                     for (var i = 0; i < m_ParamList.Count; i++)
                     {
-                        pdOutValue += m_pdOptimalParams[num] / (m_pdOptimalParams[num + 1]
-                                                                + Math.Pow((dInValue - m_pdOptimalParams[num + 2]) / m_pdOptimalParams[num + 3], 2.0));
-                        num += 4;
+                        pdOutValue += m_pdOptimalParams[iParam] / (m_pdOptimalParams[iParam + 1]
+                                                                + Math.Pow((dInValue - m_pdOptimalParams[iParam + 2]) / m_pdOptimalParams[iParam + 3], 2.0));
+                        iParam += 4;
                     }
                     break;
                 default:
@@ -1187,7 +1183,7 @@ namespace CALTADEX.ImageKit.Internal
                 dInput[i] = m_pcptPoints[i].GetInput();
                 pdOutput[i] = m_pcptPoints[i].GetOutput();
             }
-            double num, num2, num3;
+            double dResult, dSlope, dIntercept;
             if (dInValue >= dInput[0] && dInValue <= dInput[m_wPtCount - 1])
             {
                 var index = 0;
@@ -1195,91 +1191,91 @@ namespace CALTADEX.ImageKit.Internal
                 {
                     index++;
                 }
-                num2 = (pdOutput[index] - pdOutput[index + 1]) / (dInput[index] - dInput[index + 1]);
-                num = ((dInValue - dInput[index]) * num2) + pdOutput[index];
+                dSlope = (pdOutput[index] - pdOutput[index + 1]) / (dInput[index] - dInput[index + 1]);
+                dResult = ((dInValue - dInput[index]) * dSlope) + pdOutput[index];
             }
             else if (dInValue < dInput[0])
             {
-                num2 = (pdOutput[0] - pdOutput[1]) / (dInput[0] - dInput[1]);
-                num3 = pdOutput[0] - (num2 * dInput[0]);
-                num = (dInValue * num2) + num3;
+                dSlope = (pdOutput[0] - pdOutput[1]) / (dInput[0] - dInput[1]);
+                dIntercept = pdOutput[0] - (dSlope * dInput[0]);
+                dResult = (dInValue * dSlope) + dIntercept;
             }
             else
             {
-                num2 = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2]) / (dInput[m_wPtCount - 1] - dInput[m_wPtCount - 2]);
-                num3 = pdOutput[m_wPtCount - 1] - (num2 * dInput[m_wPtCount - 1]);
-                num = (dInValue * num2) + num3;
+                dSlope = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2]) / (dInput[m_wPtCount - 1] - dInput[m_wPtCount - 2]);
+                dIntercept = pdOutput[m_wPtCount - 1] - (dSlope * dInput[m_wPtCount - 1]);
+                dResult = (dInValue * dSlope) + dIntercept;
             }
-            if (num < 0.0)
-                num = 0.0;
+            if (dResult < 0.0)
+                dResult = 0.0;
             m_sFitStatus.bFitIsValid = true;
-            return num;
+            return dResult;
         }
 
         private double CalculateIndivSplinePoint(double dInValue)
         {
             m_sFitStatus.bFitIsValid = false;
             var dInput = new double[m_wPtCount];
-            var ptr3 = new double[m_wPtCount];
-            var ptr4 = new double[m_wPtCount];
-            var ptr5 = new double[m_wPtCount];
-            var ptr6 = new double[m_wPtCount];
-            var ptr7 = new double[m_wPtCount];
-            double num;
-            double num2;
-            double num3;
-            double num4;
+            var pdOutput = new double[m_wPtCount];
+            var pdDiag = new double[m_wPtCount];
+            var pdStep = new double[m_wPtCount];
+            var pdSecondDeriv = new double[m_wPtCount];
+            var pdRhs = new double[m_wPtCount];
+            double dResult;
+            double dValue;
+            double dEdgeIntercept;
+            double dEdgeSlope;
             for (var i = 0; i < m_wPtCount; i++)
-                ptr4[i] = ptr5[i] = ptr6[i] = ptr7[i] = 0.0;
+                pdDiag[i] = pdStep[i] = pdSecondDeriv[i] = pdRhs[i] = 0.0;
             for (var i = 0; i < m_wPtCount; i++)
             {
                 dInput[i] = m_pcptPoints[i].GetInput();
-                ptr3[i] = m_pcptPoints[i].GetOutput();
+                pdOutput[i] = m_pcptPoints[i].GetOutput();
             }
             for (var i = 1; i < (m_wPtCount - 1); i++)
-                ptr4[i] = 2.0 * (dInput[i + 1] - dInput[i - 1]);
+                pdDiag[i] = 2.0 * (dInput[i + 1] - dInput[i - 1]);
             for (var i = 0; i < (m_wPtCount - 1); i++)
-                ptr5[i] = dInput[i + 1] - dInput[i];
+                pdStep[i] = dInput[i + 1] - dInput[i];
             for (var i = 1; i < (m_wPtCount - 1); i++)
-                ptr7[i] = 6.0 * (((ptr3[i + 1] - ptr3[i]) / ptr5[i])
-                                 - ((ptr3[i] - ptr3[i - 1]) / ptr5[i - 1]));
+                pdRhs[i] = 6.0 * (((pdOutput[i + 1] - pdOutput[i]) / pdStep[i])
+                                 - ((pdOutput[i] - pdOutput[i - 1]) / pdStep[i - 1]));
             for (var i = 1; i < (m_wPtCount - 2); i++)
             {
-                ptr7[(i + 1)] = ptr7[i + 1] - ((ptr7[i] * ptr5[i]) / ptr4[i]);
-                ptr4[(i + 1)] = ptr4[i + 1] - ((ptr5[i] * ptr5[i]) / ptr4[i]);
+                pdRhs[(i + 1)] = pdRhs[i + 1] - ((pdRhs[i] * pdStep[i]) / pdDiag[i]);
+                pdDiag[(i + 1)] = pdDiag[i + 1] - ((pdStep[i] * pdStep[i]) / pdDiag[i]);
             }
             for (var i = m_wPtCount - 2; i > 0; i--)
-                ptr6[i] = (ptr7[i] - (ptr5[i] * ptr6[i + 1])) / ptr4[i];
+                pdSecondDeriv[i] = (pdRhs[i] - (pdStep[i] * pdSecondDeriv[i + 1])) / pdDiag[i];
             if (dInValue >= dInput[0] && dInValue <= dInput[m_wPtCount - 1])
             {
                 var pos = 0;
                 while (dInValue > dInput[pos + 1]) pos++;
 
-                num2 = (dInValue - dInput[pos]) / ptr5[pos];
-                num2 = (num2 * ptr3[pos + 1]) + ((1.0 - num2) * ptr3[pos])
-                       + (((ptr5[pos] * ptr5[pos]) * ((CubeMinusX(num2) * ptr6[pos + 1])
-                                                      + CubeMinusX(1.0 - num2) * ptr6[pos])) / 6.0);
-                num = num2;
+                dValue = (dInValue - dInput[pos]) / pdStep[pos];
+                dValue = (dValue * pdOutput[pos + 1]) + ((1.0 - dValue) * pdOutput[pos])
+                       + (((pdStep[pos] * pdStep[pos]) * ((CubeMinusX(dValue) * pdSecondDeriv[pos + 1])
+                                                      + CubeMinusX(1.0 - dValue) * pdSecondDeriv[pos])) / 6.0);
+                dResult = dValue;
             }
             else if (dInValue < dInput[0])
             {
-                num4 = (ptr3[0] - ptr3[1]) / (dInput[0] - dInput[1]);
-                num3 = ptr3[0] - (num4 * dInput[0]);
-                num = (dInValue * num4) + num3;
+                dEdgeSlope = (pdOutput[0] - pdOutput[1]) / (dInput[0] - dInput[1]);
+                dEdgeIntercept = pdOutput[0] - (dEdgeSlope * dInput[0]);
+                dResult = (dInValue * dEdgeSlope) + dEdgeIntercept;
             }
             else
             {
-                num4 = (ptr3[m_wPtCount - 1] - ptr3[m_wPtCount - 2])
+                dEdgeSlope = (pdOutput[m_wPtCount - 1] - pdOutput[m_wPtCount - 2])
                        / (dInput[m_wPtCount - 1] - dInput[m_wPtCount - 2]);
-                num3 = ptr3[m_wPtCount - 1] - (num4 * dInput[m_wPtCount - 1]);
-                num = (dInValue * num4) + num3;
+                dEdgeIntercept = pdOutput[m_wPtCount - 1] - (dEdgeSlope * dInput[m_wPtCount - 1]);
+                dResult = (dInValue * dEdgeSlope) + dEdgeIntercept;
             }
-            if (num < 0.0)
+            if (dResult < 0.0)
             {
-                num = 0.0;
+                dResult = 0.0;
             }
             m_sFitStatus.bFitIsValid = true;
-            return num;
+            return dResult;
         }
 
         private static double CubeMinusX(double x)
@@ -1306,14 +1302,14 @@ namespace CALTADEX.ImageKit.Internal
             for (var i = 1; i < m_wPtCount; i++)
             {
                 var datum = m_pcptPoints[i];
-                var num2 = m_pcptPoints[i].GetInput();
-                var num3 = i - 1;
-                while (num3 >= 0 && m_pcptPoints[num3].GetInput() > num2)
+                var dInput = m_pcptPoints[i].GetInput();
+                var j = i - 1;
+                while (j >= 0 && m_pcptPoints[j].GetInput() > dInput)
                 {
-                    m_pcptPoints[num3 + 1] = m_pcptPoints[num3];
-                    num3--;
+                    m_pcptPoints[j + 1] = m_pcptPoints[j];
+                    j--;
                 }
-                m_pcptPoints[num3 + 1] = datum;
+                m_pcptPoints[j + 1] = datum;
             }
         }
 

@@ -44,21 +44,21 @@ namespace CALTADEX.ImageKit.Internal
             int low = 0;
             int middle = 0;
             int high = 0;
-            long acummvalue = 0;
+            long accumulatedCount = 0;
             {
                 int lim = image.MaximumPossiblePixelValue;
                 for (int i = 0; i <= lim; i++)
                 {
-                    acummvalue += hist.GetCountForIndex(i);
-                    if (acummvalue < count * 0.05)
+                    accumulatedCount += hist.GetCountForIndex(i);
+                    if (accumulatedCount < count * 0.05)
                     {
                         low = i;
                     }
-                    if (acummvalue < count / 2)
+                    if (accumulatedCount < count / 2)
                     {
                         middle = i;
                     }
-                    if (acummvalue < count * 0.95)
+                    if (accumulatedCount < count * 0.95)
                     {
                         high = i;
                     }

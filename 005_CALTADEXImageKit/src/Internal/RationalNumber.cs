@@ -34,7 +34,7 @@ namespace CALTADEX.ImageKit.Internal
 
                 if (denominator == 0 || numerator == 0)
                 {
-                    //coundn't reduce numerator and denominator any further - take the rounded defaults
+                    //couldn't reduce numerator and denominator any further - take the rounded defaults
                     RationalNumber result = new RationalNumber((inputNumerator * 1.0) / (inputDenominator));
                     numerator = result.Numerator;
                     denominator = result.Denominator;

@@ -38,7 +38,7 @@ _________________________________
 
         // char 2 (unused)
         private string filter;      // see 14b
-        private string wavelegth;   // see 14c
+        private string wavelength;   // see 14c
 
         public static bool IsCorrectType(string fileHeader) {
             return FlaImageHeader == fileHeader;
@@ -81,7 +81,7 @@ _________________________________
             ParseComment(comment);
 
             ReadNextLine(reader, out filter);
-            ReadNextLine(reader, out wavelegth);
+            ReadNextLine(reader, out wavelength);
         }
 
         protected override string FileHeaderString {
@@ -113,7 +113,7 @@ _________________________________
             writer.WriteLine(comment);
 
             writer.WriteLine(filter);
-            writer.WriteLine(wavelegth);
+            writer.WriteLine(wavelength);
         }
     }
 }

@@ -138,11 +138,11 @@ namespace CALTADEX.ImageKit.Internal
                 // upper limit map to 255, so both ends saturate.
                 if (i <= lowerLimit)
                 {
-                    table[i] = (byte)0;
+                    table[i] = 0;
                 }
                 else if (i >= upperLimit)
                 {
-                    table[i] = (byte)255;
+                    table[i] = 255;
                 }
                 else
                 {

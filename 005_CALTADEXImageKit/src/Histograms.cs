@@ -24,8 +24,8 @@ namespace CALTADEX.ImageKit
                 foreach (var pixel in row)
                 {
                     values[pixel]++;
+                    totalValues += pixel;
                 }
-                totalValues += row.Sum(pixel => (long)pixel);
             }
         }
 

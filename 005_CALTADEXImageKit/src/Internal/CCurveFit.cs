@@ -227,15 +227,7 @@ namespace CALTADEX.ImageKit.Internal
                     {
                         for (var i = 0; i < m_wPtCount; i++)
                         {
-                            double output;
-                            if (FLOATS_EQUAL(m_pcptPoints[i].GetOutput(), 0.0))
-                            {
-                                output = 0.0;
-                            }
-                            else
-                            {
-                                output = Math.Log(m_pcptPoints[i].GetOutput());
-                            }
+                            var output = zeroOutputs[i] ? 0.0 : Math.Log(m_pcptPoints[i].GetOutput());
                             m_pcptPoints[i].SetOutput(output);
                         }
                         pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /
@@ -248,15 +240,7 @@ namespace CALTADEX.ImageKit.Internal
                     {
                         for (var i = 0; i < m_wPtCount; i++)
                         {
-                            double output;
-                            if (FLOATS_EQUAL(m_pcptPoints[i].GetOutput(), 0.0))
-                            {
-                                output = 0.0;
-                            }
-                            else
-                            {
-                                output = Math.Log(m_pcptPoints[i].GetOutput());
-                            }
+                            var output = zeroOutputs[i] ? 0.0 : Math.Log(m_pcptPoints[i].GetOutput());
                             m_pcptPoints[i].SetOutput(output);
                         }
                         pdInitialParams[0] = (m_pcptPoints[m_wPtCount - 1].GetOutput() - m_pcptPoints[0].GetOutput()) /

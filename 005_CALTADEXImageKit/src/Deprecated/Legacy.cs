@@ -60,32 +60,8 @@ namespace Deprecated
 
         public static ImageComponentContrastLevels autoLevels(this Histogram h)
         {
-            var hrange = new ImageComponentContrastLevels { lo = -1, hi = 1 };
-
-            long total = 0;
-
-            var n = h.PixelsRecorded*0.995; // at 99.5% of the image (excluding anomalous values at very end)
-
-            for (int i = 0, Count = h.Size; i < Count; i++)
-            {
-                total += h.GetCountForIndex(i);
-                if (total > 0 && hrange.lo < 0) // run up until there's data
-                {
-                    hrange.lo = (int) (i*0.9); // give some black room
-                }
-
-                if (total > n)
-                {
-                    {
-                        hrange.hi = i;
-                        break;
-                    }
-                }
-            }
-
-            hrange.lo = Math.Max(0, hrange.lo);
-
-            return hrange;
+            var hrange = HistogramAnalysis.autoLevels(h);
+            return new ImageComponentContrastLevels { lo = hrange.lo, hi = hrange.hi };
         }
     }
 }
